@@ -7,7 +7,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Windows.Threading;
 using System.Xml.Linq;
-using Microsoft.Practices.Unity;
+using Unity;
 using Symenex.Filters.IgnoredTerms;
 using Symenex.Filters.IgnoredTerms.InconsistentNumbering;
 using Symenex.Filters.IgnoredTerms.InconsistentPhrases;

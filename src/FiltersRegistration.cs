@@ -1,4 +1,6 @@
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Extension;
+using Unity.Lifetime;
 using Symenex.Filters.SettingsAssistant;
 using Symenex.Helpers.Events;
 using Symenex.Helpers.Events.Arguments;

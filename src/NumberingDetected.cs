@@ -202,32 +202,32 @@ namespace Symenex.Filters
                         nums.Sort(NumberingElement.GetCompareListnumParagraphsPosition());
                         for (var i = 0; i < nums.Count; i++)
                         {
-                            var numberingElement = nums[i];
+                            var listNumberingElement = nums[i];
 
                             var sb = new StringBuilder();
 
                             int index;
-                            for (index = 0; index < numberingElement.PatternArrayRawNoPunctuationTypes.Count; index++)
+                            for (index = 0; index < listNumberingElement.PatternArrayRawNoPunctuationTypes.Count; index++)
                             {
                                 if (sb.Length > 0)
                                 {
                                     sb.Append('|');
                                 }
 
-                                sb.Append(numberingElement.PatternArrayRawNoPunctuationTypes[index]);
+                                sb.Append(listNumberingElement.PatternArrayRawNoPunctuationTypes[index]);
                             }
 
                             var key = string.Empty;
                             // Numbering-ML elements use the GUI level and paragraph style in the
                             // key; other list numbers use their list-number level and list name
                             // instead.
-                            if (numberingElement.Type == eNumberingType.NumberingML)
+                            if (listNumberingElement.Type == eNumberingType.NumberingML)
                             {
-                                key = $"I({numberingElement.Indent})L({numberingElement.IlvlGUI})P({numberingElement.T})ID({numberingElement.NumId})S({numberingElement.PStyle})T({sb.ToString()})FP({numberingElement.KeyBasedOnPatternFullPathNoParentDuplication})";
+                                key = $"I({listNumberingElement.Indent})L({listNumberingElement.IlvlGUI})P({listNumberingElement.T})ID({listNumberingElement.NumId})S({listNumberingElement.PStyle})T({sb.ToString()})FP({listNumberingElement.KeyBasedOnPatternFullPathNoParentDuplication})";
                             }
                             else
                             {
-                                key = $"I({numberingElement.Indent})L({numberingElement.ListNumLevel})P({numberingElement.T})ID({numberingElement.NumId})S({numberingElement.ListNumListName})T({sb.ToString()})FP({numberingElement.KeyBasedOnPatternFullPathNoParentDuplication})";
+                                key = $"I({listNumberingElement.Indent})L({listNumberingElement.ListNumLevel})P({listNumberingElement.T})ID({listNumberingElement.NumId})S({listNumberingElement.ListNumListName})T({sb.ToString()})FP({listNumberingElement.KeyBasedOnPatternFullPathNoParentDuplication})";
                             }
 
                             var groupWordsIQ = new GroupWordsIQ(key, key, dispatcher);

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Threading;
-using Microsoft.Practices.ObjectBuilder2;
 using Symenex.Filters.PreProcessors;
 using Symenex.IQ.Build;
 using Symenex.IQ.Extensions;

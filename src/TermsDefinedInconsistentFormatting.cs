@@ -17,7 +17,7 @@ namespace Symenex.Filters
     using System.Windows.Automation.Peers;
     using System.Windows.Input;
     using System.Windows.Threading;
-  using Symenex.IQ.Build.Filters;
+  using static Symenex.IQ.Build.Filters;
   using IQ.Extensions;
     using Symenex.Logging;
 

@@ -7,7 +7,7 @@ namespace Symenex.Filters
     using System.Text;
     using System.Windows.Threading;
     using IgnoredTerms;
-    using IQ.Build.Pluralization;
+    using static IQ.Build.Pluralization;
     using IQ.Build;
     using Function_Bool_1P_GroupWordsIQ = IQ.Build.Function_Bool_1P_GroupWordsIQ;
 

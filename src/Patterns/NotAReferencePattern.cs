@@ -1,5 +1,5 @@
 using System;
-using Microsoft.Practices.Unity;
+using Unity;
 using Symenex.IQ.Build;
 
 namespace Symenex.Filters.Patterns

@@ -1,4 +1,4 @@
-using Microsoft.Practices.Unity;
+using Unity;
 using Symenex.IQ.Build;
 using Symenex.IQ.Extensions;
 using System;

@@ -7,7 +7,6 @@ namespace Symenex.Filters.PreProcessors
     using System.Linq;
     using System.Windows.Threading;
 
-    using Symenex.Filters.FilterClasses;
     using Symenex.IQ.Build;
     using Symenex.IQ.Extensions;
 
@@ -150,7 +149,7 @@ namespace Symenex.Filters.PreProcessors
                 int CONST_LENGTH = 2;
                 // Only fully uppercase words whose length passes the check against CONST_LENGTH
                 // are picked here, so short uppercase tokens do not enter this pass.
-                List<WordIQ> candidatesWithState = this.GetWordsThatAreUppercaseAndMatchesLength(wordsWithRealWords, CONST_LENGTH);
+                List<WordIQ> candidatesWithState = GetWordsThatAreUppercaseAndMatchesLength(wordsWithRealWords, CONST_LENGTH);
                 Common.LogWords("PreProcessor TermsUsedNotDefined", 0, candidatesWithState, WordIQ.Info + " Capitalized state words are ");
 
                 // exclude from this list all of the words that are already we have already captured 
@@ -245,7 +244,7 @@ namespace Symenex.Filters.PreProcessors
 
             // Apply filters for legislations grouping before anything else.
             /* rev 2.0 - APPLY ALL DYNAMIC SIDED FILTERS */
-            this.ApplySidedFiltersDynamic(
+            ApplySidedFiltersDynamic(
                 "PreProcessor TermsUsedNotDefined",
                 1,
                 GROUP_GLegislation,
@@ -293,7 +292,7 @@ namespace Symenex.Filters.PreProcessors
             ht_usedStates.Clear();
 
             // rev 2.0 - APPLY ALL DYNAMIC SIDED FILTERS - THESE VERSION USES A TRIGGER-TYPE AS THE OPERATIONTYPE TO FIND
-            this.ApplySidedFiltersDynamic(
+            ApplySidedFiltersDynamic(
                 "PreProcessor TermsUsedNotDefined",
                 1,
                 GROUP_G1,
@@ -304,7 +303,7 @@ namespace Symenex.Filters.PreProcessors
                 true);
 
             // rev 2.0 - APPLY ALL DYNAMIC SIDED FILTERS - THESE VERSION USES A TRIGGER-TYPE AS THE OPERATIONTYPE TO FIND
-            this.ApplySidedFiltersDynamic(
+            ApplySidedFiltersDynamic(
                 "PreProcessor TermsUsedNotDefined",
                 1,
                 GROUP_G2,
@@ -383,7 +382,7 @@ namespace Symenex.Filters.PreProcessors
                 // include cases that must not be captured. It also runs before the abbreviation
                 // groups are removed: with "we bought an unique place." the groups "an", "an
                 // unique" and "unique" would otherwise appear.
-                this.ApplySidedFiltersActs(
+                ApplySidedFiltersActs(
                     "PreProcessor TermsUsedNotDefined",
                     1,
                     candidatesForTerms,
@@ -392,7 +391,7 @@ namespace Symenex.Filters.PreProcessors
             }
 
             // rev 2.0 - APPLY ALL DYNAMIC SIDED FILTERS - THESE VERSION USES A TRIGGER-TYPE AS THE OPERATIONTYPE TO FIND
-            this.ApplySidedFiltersDynamic(
+            ApplySidedFiltersDynamic(
                 "PreProcessor TermsUsedNotDefined",
                 1,
                 GROUP_G3,
@@ -403,7 +402,7 @@ namespace Symenex.Filters.PreProcessors
                 true);
 
             // Process legislation...
-            this.ProcessLegislation(
+            ProcessLegislation(
                 "PreProcessor TermsUsedNotDefined",
                 0,
                 candidatesForTerms,
@@ -420,7 +419,7 @@ namespace Symenex.Filters.PreProcessors
                 diffCandidates.Sort(DocumentIQ.GetComparisonWordPosition());
 
                 // Use side filters to apply names filters
-                this.ApplySidedFiltersNamesUS(
+                ApplySidedFiltersNamesUS(
                     "PreProcessor TermsUsedNotDefined",
                     1,
                     diffCandidates,
@@ -437,7 +436,7 @@ namespace Symenex.Filters.PreProcessors
 
             // Do es/is this AGAIN after ProcessLegislation because the ApplySidedFiltersDynamic INDEED changes the values
             /* rev 2.0 - APPLY ALL DYNAMIC SIDED FILTERS - THESE VERSION USES A TRIGGER-TYPE AS THE OPERATIONTYPE TO FIND */
-            this.ApplySidedFiltersDynamic(
+            ApplySidedFiltersDynamic(
                 "PreProcessor TermsUsedNotDefined",
                 1,
                 GROUP_G4,
@@ -467,7 +466,7 @@ namespace Symenex.Filters.PreProcessors
                 (DataObjectIQ.SideFilters[eSideFilterType.PrefixSuffix] != null))
             {
                 // Apply it ONLY to single word candidates.
-                this.ApplySidedFiltersPrefixSuffix(
+                ApplySidedFiltersPrefixSuffix(
                     "PreProcessor TermsUsedNotDefined",
                     1,
                     candidatesForTerms,
@@ -477,7 +476,7 @@ namespace Symenex.Filters.PreProcessors
             }
 
             // Apply filters - finally!
-            List<GroupWordsIQ> filteredGroupWords = this.ApplyFilterSeparators(candidatesForTerms, dispatcher);
+            List<GroupWordsIQ> filteredGroupWords = ApplyFilterSeparators(candidatesForTerms, dispatcher);
 
             Common.LogGroupWords(
                 "PreProcessor TermsUsedNotDefined",

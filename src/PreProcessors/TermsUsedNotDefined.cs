@@ -1,5 +1,5 @@
 using Symenex.IQ.Build;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Symenex.IQ.Build;
 using Symenex.IQ.Build.SettingsAssistant;
-using Symenex.IQ.Build.TermDefinitionStorage;
+using static Symenex.IQ.Build.TermDefinitionStorage;
 
 namespace Symenex.Filters.SettingsAssistant
 {

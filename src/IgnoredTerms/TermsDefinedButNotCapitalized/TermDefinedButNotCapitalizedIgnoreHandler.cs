@@ -1,7 +1,7 @@
 #region Using Directives
 
 using System.Collections;
-using Microsoft.Practices.Unity;
+using Unity;
 using Symenex.IQ.Build;
 using Symenex.IQ.Extensions.ChangeProvider;
 

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Microsoft.Practices.Unity;
+using Unity;
 using Symenex.Filters.Properties;
 using Symenex.IQ.Build;
 using DataTable = System.Data.DataTable;

@@ -1,0 +1,1 @@
+namespace Symenex.Extensions { internal class Placeholder { } }

@@ -1,0 +1,6 @@
+namespace Symenex.Helpers.Events.Arguments
+{
+    public partial class DocumentBeforeCloseArgs
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Symenex.Helpers.Events
+{
+    public partial interface IHandle<T>
+    {
+    }
+}

@@ -1,0 +1,1 @@
+namespace Symenex.Helpers { internal class Placeholder { } }

@@ -1,0 +1,1 @@
+namespace Symenex.IQ.Build.BuildIQ { internal class Placeholder { } }

@@ -1,0 +1,1 @@
+namespace Symenex.IQ.Build.Extensions { internal class Placeholder { } }

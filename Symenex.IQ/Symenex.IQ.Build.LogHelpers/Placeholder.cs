@@ -1,0 +1,1 @@
+namespace Symenex.IQ.Build.LogHelpers { internal class Placeholder { } }

@@ -1,0 +1,6 @@
+namespace Symenex.IQ.Build.Numbering
+{
+    public partial class NumberingEngine
+    {
+    }
+}

@@ -1,0 +1,12 @@
+namespace Symenex.IQ.Build.Numbering
+{
+    public enum eNumberingType
+    {
+        ListLevelNumberingPattern,
+        ListLevelNumberingPatternMixed,
+        NumberingLabel,
+        NumberingML,
+        PhysicalNumberingPattern,
+        PhysicalNumberingPatternMixed,
+    }
+}

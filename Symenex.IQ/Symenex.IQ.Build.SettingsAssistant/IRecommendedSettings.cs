@@ -1,0 +1,6 @@
+namespace Symenex.IQ.Build.SettingsAssistant
+{
+    public partial interface IRecommendedSettings
+    {
+    }
+}

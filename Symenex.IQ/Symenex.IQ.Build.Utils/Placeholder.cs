@@ -1,0 +1,1 @@
+namespace Symenex.IQ.Build.Utils { internal class Placeholder { } }

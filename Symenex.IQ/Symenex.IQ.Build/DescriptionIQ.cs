@@ -1,0 +1,9 @@
+namespace Symenex.IQ.Build
+{
+    public partial class DescriptionIQ
+    {
+        public partial class DefinitionDescription
+        {
+        }
+    }
+}

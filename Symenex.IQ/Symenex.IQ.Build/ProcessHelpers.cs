@@ -1,0 +1,6 @@
+namespace Symenex.IQ.Build
+{
+    public partial class ProcessHelpers
+    {
+    }
+}

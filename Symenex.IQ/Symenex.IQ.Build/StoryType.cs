@@ -1,0 +1,10 @@
+namespace Symenex.IQ.Build
+{
+    public enum StoryType
+    {
+        EndNoteStory,
+        FootNoteStory,
+        MainStory,
+        Paragraphs,
+    }
+}

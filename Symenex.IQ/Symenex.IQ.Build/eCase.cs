@@ -1,0 +1,9 @@
+namespace Symenex.IQ.Build
+{
+    public enum eCase
+    {
+        All,
+        UpperCase,
+        Uppercase,
+    }
+}

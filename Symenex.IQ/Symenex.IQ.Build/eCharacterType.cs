@@ -1,0 +1,8 @@
+namespace Symenex.IQ.Build
+{
+    public enum eCharacterType
+    {
+        Content,
+        Punctuation,
+    }
+}

@@ -1,0 +1,14 @@
+namespace Symenex.IQ.Build
+{
+    public enum eDescriptionSubType
+    {
+        DescriptionSubTypeWordsLocatedInSentence,
+        DescriptionSubTypeWordsLocatedInTable,
+        None,
+        TO,
+        Table,
+        Tables,
+        Term,
+        Terms,
+    }
+}

@@ -1,0 +1,10 @@
+namespace Symenex.IQ.Build
+{
+    public enum eDocumentObject
+    {
+        DocInstance,
+        Paragraph,
+        Word,
+        idoRelationships,
+    }
+}

@@ -1,0 +1,10 @@
+namespace Symenex.IQ.Build
+{
+    public enum eDocumentOperation
+    {
+        Adding,
+        ReprocessPiece,
+        RequestReprocessParagraph,
+        idoNewInstancesInParagraphs,
+    }
+}

@@ -1,0 +1,8 @@
+namespace Symenex.IQ.Build
+{
+    public enum eOperation
+    {
+        DISPOSE,
+        Disposed,
+    }
+}

@@ -1,0 +1,36 @@
+namespace Symenex.IQ.Build
+{
+    public enum eSideFilterTriggersCollectionType
+    {
+        Address,
+        AutoProcessedReferences,
+        CaseSensitiveEqualityPlain,
+        CharactersBinding,
+        CharactersTranslated,
+        Dates,
+        Desired,
+        Filter,
+        Full,
+        HashtableSingleBigram,
+        Ignore,
+        Is_Side_Trigger,
+        Item,
+        KeyValuePairTriggers,
+        Location,
+        Prefix_Suffix,
+        SideFilterTriggers_12_Table,
+        SingleTrigger,
+        Special,
+        StringTriggers,
+        T0,
+        Terms,
+        Text,
+        Text_Triggers,
+        TitleOnly,
+        Translations,
+        TriggerChangeHistory,
+        Triplet,
+        Words,
+        chars,
+    }
+}

@@ -1,0 +1,8 @@
+namespace Symenex.IQ.Build
+{
+    public enum eWordSentencePosition
+    {
+        Anywhere,
+        CheckAll,
+    }
+}

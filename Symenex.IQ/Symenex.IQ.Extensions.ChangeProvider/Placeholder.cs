@@ -1,0 +1,1 @@
+namespace Symenex.IQ.Extensions.ChangeProvider { internal class Placeholder { } }

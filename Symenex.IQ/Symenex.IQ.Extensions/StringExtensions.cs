@@ -1,0 +1,6 @@
+namespace Symenex.IQ.Extensions
+{
+    public partial class StringExtensions
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Symenex.Logging
+{
+    public partial class Logger
+    {
+    }
+}

@@ -1,0 +1,7 @@
+// Stand-in for Word's Document (the host program cannot run here).
+namespace Microsoft.Office.Interop.Word
+{
+    public class Document
+    {
+    }
+}
