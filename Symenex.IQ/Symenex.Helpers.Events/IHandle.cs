@@ -1,6 +1,10 @@
 namespace Symenex.Helpers.Events
 {
-    public partial interface IHandle<T>
+    /// <summary>
+    /// Handles an event of type T published by the host.
+    /// </summary>
+    public interface IHandle<T>
     {
+        void Handle(T args);
     }
 }

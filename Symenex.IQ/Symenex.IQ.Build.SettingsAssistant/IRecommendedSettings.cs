@@ -1,6 +1,10 @@
 namespace Symenex.IQ.Build.SettingsAssistant
 {
-    public partial interface IRecommendedSettings
+    /// <summary>
+    /// What a settings assistant recommends; Finish closes it.
+    /// </summary>
+    public interface IRecommendedSettings
     {
+        void Finish(bool doNotShowMeAgain);
     }
 }

@@ -1,6 +1,11 @@
 namespace Symenex.IQ.Build.SettingsAssistant
 {
-    public partial interface ISettingsAssistant
+    /// <summary>
+    /// Recommends settings from what it finds in a document.
+    /// </summary>
+    public interface ISettingsAssistant
     {
+        bool IsRun(DataObjectIQ dataObjectIQ);
+        IRecommendedSettings Run(DataObjectIQ dataObjectIQ, DocumentIQ documentIQ);
     }
 }

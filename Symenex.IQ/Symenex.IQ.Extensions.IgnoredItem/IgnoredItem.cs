@@ -1,4 +1,5 @@
 using System;
+using Symenex.IQ.Build;
 
 namespace Symenex.IQ.Extensions.IgnoredItem
 {
@@ -16,5 +17,10 @@ namespace Symenex.IQ.Extensions.IgnoredItem
         public string SerializedPositionedParagraphId { get; set; }
         public DateTime DateWhenItemWasIgnored { get; set; }
         public string UserWhoIgnoredItem { get; set; }
+
+        /// <summary>
+        /// The live result item this entry was matched to in the current run, if any.
+        /// </summary>
+        public GroupWordsIQ GroupWordsIQ { get; set; }
     }
 }

@@ -4,9 +4,10 @@ using Symenex.IQ.Build;
 namespace Symenex.IQ.Extensions.IgnoredItem
 {
     /// <summary>
-    /// The ignored items of one kind, mirrored in the document through its adapter.
+    /// The ignored items of one kind, mirrored in the document through its adapter, in the same
+    /// order.
     /// </summary>
-    public class IgnoredItemList
+    public abstract class IgnoredItemList
     {
         public IgnoredItemList(IgnoredItemListAdapter ignoredItemListAdapter)
         {
@@ -18,24 +19,38 @@ namespace Symenex.IQ.Extensions.IgnoredItem
 
         public IgnoredItemListAdapter IgnoredItemListAdapter { get; private set; }
 
-        public virtual bool ThereIsIgnoredItemInIgnoredItemList(IgnoredItem ignoredItem)
-        {
-            throw new System.NotImplementedException();
-        }
-
-        public virtual void Delete(IgnoredItem ignoredItem)
-        {
-            throw new System.NotImplementedException();
-        }
-
-        public virtual void Delete(GroupWordsIQ groupWordsIQ)
-        {
-            throw new System.NotImplementedException();
-        }
-
+        /// <summary>
+        /// Reads the items stored in the document.
+        /// </summary>
         public void LoadIgnoredItems()
         {
-            throw new System.NotImplementedException();
+            IgnoredItems.Clear();
+            IgnoredItems.AddRange(IgnoredItemListAdapter.LoadIgnoredItems());
+        }
+
+        /// <summary>
+        /// Adds the item unless an equal one is there, and stores it in the document.
+        /// </summary>
+        public void Add(IgnoredItem ignoredItem)
+        {
+            if (ThereIsIgnoredItemInIgnoredItemList(ignoredItem))
+            {
+                return;
+            }
+            IgnoredItems.Add(ignoredItem);
+            IgnoredItemListAdapter.AddIgnoredItem(ignoredItem);
+        }
+
+        public abstract bool ThereIsIgnoredItemInIgnoredItemList(IgnoredItem ignoredItem);
+
+        public abstract void Delete(IgnoredItem ignoredItem);
+
+        public abstract void Delete(GroupWordsIQ groupWordsIQ);
+
+        public void DeleteAll()
+        {
+            IgnoredItems.Clear();
+            IgnoredItemListAdapter.DeleteAll();
         }
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in for Word's Document (the host program cannot run here).
 namespace Microsoft.Office.Interop.Word
 {
-    public class Document
+    public partial class Document
     {
     }
 }

@@ -44,13 +44,13 @@ namespace Symenex.Filters.IgnoredTerms.TermsDefinedButNotCapitalized
 
                 ignoredTerm.AddWords(termToIgnore.Words, eGroupWordsIQType.IgnoredNoSymbols);
 
-                var ignoredError = _ignoredErrorFactory.CreateIgnoredTerm(ignoredTerm, Document, DataObjectIQ, DocumentIQ, Dispatcher);
+                var ignoredError = _ignoredErrorFactory.CreateIgnoredTerm(ignoredTerm, (Microsoft.Office.Interop.Word.Document)Document, DataObjectIQ, DocumentIQ, Dispatcher);
 
                 IgnoredTermList.Add(ignoredError);
             }
             else
             {
-                var ignoredError = _ignoredErrorFactory.CreateIgnoredTerm(termToIgnore, Document, DataObjectIQ, DocumentIQ, Dispatcher);
+                var ignoredError = _ignoredErrorFactory.CreateIgnoredTerm(termToIgnore, (Microsoft.Office.Interop.Word.Document)Document, DataObjectIQ, DocumentIQ, Dispatcher);
 
                 IgnoredTermList.Add(ignoredError);
             }

@@ -1,6 +1,0 @@
-namespace Symenex.IQ.Build
-{
-    public partial interface IQEventOperation
-    {
-    }
-}

@@ -1,6 +1,0 @@
-namespace Symenex.IQ.Extensions
-{
-    public partial class StringExtensions
-    {
-    }
-}
