@@ -200,6 +200,14 @@ namespace Symenex.IQ.Build
         }
 
         /// <summary>
+        /// The words of all groups, group after group.
+        /// </summary>
+        public static List<WordIQ> GetGroupWords(List<GroupWordsIQ> groups)
+        {
+            return groups.SelectMany(g => g.Words).ToList();
+        }
+
+        /// <summary>
         /// As GetGroupWords; with escaping every word makes a group of its own, even next to
         /// another one, so that repeated marks such as "((" stay apart.
         /// </summary>

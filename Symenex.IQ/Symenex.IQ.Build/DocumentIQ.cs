@@ -107,7 +107,24 @@ namespace Symenex.IQ.Build
 
         public NumberingEngine NumberingEngine
         {
-            get { return _numberingEngine ?? (_numberingEngine = new NumberingEngine()); }
+            get { return _numberingEngine ?? (_numberingEngine = new NumberingEngine(this)); }
+        }
+
+        /// <summary>
+        /// Raised by InformationRequest: a request to the host, such as reprocessing paragraphs.
+        /// </summary>
+        public event EventHandler<IQEventArgs> InformationRequested;
+
+        /// <summary>
+        /// Sends a request to the host (the paragraphs to reprocess are in e.AdditionalData).
+        /// </summary>
+        public void InformationRequest(IQEventArgs e)
+        {
+            var handler = InformationRequested;
+            if (handler != null)
+            {
+                handler(this, e);
+            }
         }
 
         public static void ClearDictionary(Dictionary<string, Dictionary<WordIQ, WordIQ>> dictionary)

@@ -133,6 +133,18 @@ namespace Symenex.IQ.Build
             get { return WordsAll.Sum(w => w.WeightContent); }
         }
 
+        /// <summary>
+        /// Every word of two letters or more is upper case, as in a heading.
+        /// </summary>
+        public bool Uppercase
+        {
+            get
+            {
+                List<WordIQ> words = WordsAll.Where(w => w.WordType == eWordType.Word && w.Text.Count(char.IsLetter) > 1).ToList();
+                return words.Count > 0 && words.All(w => w.Uppercase);
+            }
+        }
+
         public void RaiseRestarted()
         {
             var handler = Restarted;

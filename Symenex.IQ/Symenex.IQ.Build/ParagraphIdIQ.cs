@@ -178,6 +178,33 @@ namespace Symenex.IQ.Build
             return false;
         }
 
+        /// <summary>
+        /// Orders places in the document: by paragraph, then sentence, word and character.
+        /// </summary>
+        public static int Compare(ParagraphIdIQ a, ParagraphIdIQ b)
+        {
+            int result = a.ParagraphIndex.CompareTo(b.ParagraphIndex);
+            if (result == 0)
+            {
+                result = a.SentenceIndex.CompareTo(b.SentenceIndex);
+            }
+            if (result == 0)
+            {
+                result = a.WordIndex.CompareTo(b.WordIndex);
+            }
+            return result != 0 ? result : a.CharacterIndex.CompareTo(b.CharacterIndex);
+        }
+
+        public static bool operator <(ParagraphIdIQ a, ParagraphIdIQ b)
+        {
+            return Compare(a, b) < 0;
+        }
+
+        public static bool operator >(ParagraphIdIQ a, ParagraphIdIQ b)
+        {
+            return Compare(a, b) > 0;
+        }
+
         public override string ToString()
         {
             var builder = new StringBuilder("P" + ParagraphIndex);

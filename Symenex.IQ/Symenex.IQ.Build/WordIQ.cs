@@ -254,15 +254,36 @@ namespace Symenex.IQ.Build
         }
 
         /// <summary>
+        /// The word is part of a term instance in the results; set by the group that holds it as
+        /// one.
+        /// </summary>
+        public bool Instance { get; set; }
+
+        public bool IsFirstCharUpper
+        {
+            get { return char.IsUpper(Text[0]); }
+        }
+
+        /// <summary>
         /// Tells the groups that hold the word as a term instance to let it go.
         /// </summary>
         public void RunReleaseFromResultsTermsInstance()
         {
             var handler = ReleasedFromResultsTermsInstance;
+            Instance = false;
             if (handler != null)
             {
                 handler(this, EventArgs.Empty);
             }
+        }
+
+        /// <summary>
+        /// Forgets the groups that asked to be told when the word is released.
+        /// </summary>
+        public void Unsubscribe_ReleaseFromResultsTerm()
+        {
+            ReleasedFromResultsTermsInstance = null;
+            Instance = false;
         }
 
         public override string ToString()
