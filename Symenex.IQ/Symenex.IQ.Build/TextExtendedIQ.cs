@@ -48,13 +48,7 @@ namespace Symenex.IQ.Build
             foreach (XElement run in wrapper.Descendants(W + "r"))
             {
                 XElement properties = run.Element(W + "rPr");
-                Runs.Add(new TextRunIQ
-                {
-                    Text = string.Concat(run.Elements(W + "t").Select(t => t.Value)),
-                    Bold = IsOn(properties, "b"),
-                    Italic = IsOn(properties, "i"),
-                    Underline = IsOn(properties, "u")
-                });
+                Add(string.Concat(run.Elements(W + "t").Select(t => t.Value)), IsOn(properties, "b"), IsOn(properties, "i"), IsOn(properties, "u"));
             }
         }
 
@@ -67,13 +61,7 @@ namespace Symenex.IQ.Build
             Runs = new List<TextRunIQ>();
             foreach (CharacterIQ character in characters)
             {
-                TextRunIQ last = Runs.LastOrDefault();
-                if (last == null || last.Bold != character.Bold || last.Italic != character.Italic || last.Underline != character.Underline)
-                {
-                    last = new TextRunIQ { Text = string.Empty, Bold = character.Bold, Italic = character.Italic, Underline = character.Underline };
-                    Runs.Add(last);
-                }
-                last.Text += character.Character;
+                Add(character.Character.ToString(), character.Bold, character.Italic, character.Underline);
             }
         }
 
@@ -136,6 +124,20 @@ namespace Symenex.IQ.Build
         public override string ToString()
         {
             return Text;
+        }
+
+        /// <summary>
+        /// Appends text, to the last run when its formatting is the same.
+        /// </summary>
+        private void Add(string text, bool bold, bool italic, bool underline)
+        {
+            TextRunIQ last = Runs.LastOrDefault();
+            if (last == null || last.Bold != bold || last.Italic != italic || last.Underline != underline)
+            {
+                last = new TextRunIQ { Text = string.Empty, Bold = bold, Italic = italic, Underline = underline };
+                Runs.Add(last);
+            }
+            last.Text += text;
         }
 
         private static bool IsOn(XElement properties, string name)
