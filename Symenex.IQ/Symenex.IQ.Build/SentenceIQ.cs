@@ -10,6 +10,8 @@ namespace Symenex.IQ.Build
     /// </summary>
     public partial class SentenceIQ
     {
+        private List<CharacterIQ> _charactersList;
+
         internal SentenceIQ(ParagraphIQ paragraph, int sentenceIndex)
         {
             Paragraph = paragraph;
@@ -31,9 +33,12 @@ namespace Symenex.IQ.Build
 
         public ParagraphIdIQ Position { get; private set; }
 
+        /// <summary>
+        /// The characters of the words, taken once the sentence is complete.
+        /// </summary>
         public List<CharacterIQ> CharactersList
         {
-            get { return Words.SelectMany(w => w.CharactersList).ToList(); }
+            get { return _charactersList ?? (_charactersList = Words.SelectMany(w => w.CharactersList).ToList()); }
         }
 
         public string Text

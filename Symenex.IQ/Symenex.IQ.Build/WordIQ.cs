@@ -291,6 +291,20 @@ namespace Symenex.IQ.Build
             return Text;
         }
 
+        /// <summary>
+        /// The filters key words by hash code; the place of the word in the document gives each
+        /// word of a document its own.
+        /// </summary>
+        public override int GetHashCode()
+        {
+            return Order;
+        }
+
+        public override bool Equals(object obj)
+        {
+            return ReferenceEquals(this, obj);
+        }
+
         private static bool SameFormatting(CharacterIQ a, CharacterIQ b)
         {
             return a.Bold == b.Bold && a.Italic == b.Italic && a.Underline == b.Underline;
