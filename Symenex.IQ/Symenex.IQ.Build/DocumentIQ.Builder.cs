@@ -144,7 +144,8 @@ namespace Symenex.IQ.Build
                     StyleName = source.StyleName,
                     NumId = source.NumId,
                     Ilvl = source.Ilvl,
-                    ListString = source.ListString ?? string.Empty
+                    ListString = source.ListString ?? string.Empty,
+                    Indent = source.LeftIndent
                 };
                 if (source.InTable)
                 {

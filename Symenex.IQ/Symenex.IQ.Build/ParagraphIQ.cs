@@ -109,6 +109,11 @@ namespace Symenex.IQ.Build
         public string ListString { get; internal set; }
 
         /// <summary>
+        /// The left indent in twips.
+        /// </summary>
+        public int Indent { get; internal set; }
+
+        /// <summary>
         /// The paragraph starts with a numbering label typed in its text.
         /// </summary>
         public bool NumberingPattern

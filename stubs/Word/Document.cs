@@ -148,6 +148,11 @@ namespace Microsoft.Office.Interop.Word
         /// The list label Word shows before the paragraph (e.g. "1.2" or "(a)"); empty without one.
         /// </summary>
         public string ListString { get; set; }
+
+        /// <summary>
+        /// The left indent in twips: the paragraph's own, else that of its list level.
+        /// </summary>
+        public int LeftIndent { get; set; }
     }
 
     /// <summary>
@@ -212,6 +217,11 @@ namespace Microsoft.Office.Interop.Word
             ReadTableCell(source, paragraph);
             ReadRuns(source, styleId, paragraph);
             ReadNumbering(source, styleId, paragraph);
+            W.Indentation indentation = source.ParagraphProperties != null ? source.ParagraphProperties.Indentation : null;
+            if (indentation != null && (indentation.Left != null || indentation.Start != null))
+            {
+                paragraph.LeftIndent = int.Parse((indentation.Left ?? indentation.Start).Value);
+            }
             return paragraph;
         }
 
@@ -414,6 +424,11 @@ namespace Microsoft.Office.Interop.Word
                 counters[i] = Start(instance, levels[i], i) - 1;
             }
             W.Level current = levels[ilvl];
+            W.Indentation indentation = current != null && current.PreviousParagraphProperties != null ? current.PreviousParagraphProperties.Indentation : null;
+            if (indentation != null && (indentation.Left != null || indentation.Start != null))
+            {
+                paragraph.LeftIndent = int.Parse((indentation.Left ?? indentation.Start).Value);
+            }
             if (current == null || current.LevelText == null)
             {
                 return;
