@@ -202,8 +202,8 @@ namespace Symenex.IQ.Build
 
             /// <summary>
             /// A full stop, question or exclamation mark ends its sentence unless a lower case
-            /// word follows it, or, for a full stop, it follows an abbreviation or an initial.
-            /// A full stop after the first number of the paragraph ("1.") always ends it.
+            /// word follows it, or, for a full stop, it follows an abbreviation, an initial, or
+            /// the label that opens the paragraph ("1.", "iv."), which stays with its heading.
             /// </summary>
             private static bool EndsSentence(List<string> strings, List<eWordType> types, int i, int firstContent)
             {
@@ -219,9 +219,9 @@ namespace Symenex.IQ.Build
                         return false;
                     }
                 }
-                if (strings[i][0] == '.' && i - 1 == firstContent && types[i - 1] == eWordType.Number)
+                if (strings[i][0] == '.' && i - 1 == firstContent && (types[i - 1] == eWordType.Number || strings[i - 1].Length <= 2 || WordIQ.RomanNumeral.IsMatch(strings[i - 1])))
                 {
-                    return true;
+                    return false;
                 }
                 for (int j = i + 1; j < strings.Count; j++)
                 {

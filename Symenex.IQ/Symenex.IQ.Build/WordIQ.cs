@@ -14,7 +14,7 @@ namespace Symenex.IQ.Build
     /// </summary>
     public partial class WordIQ
     {
-        private static readonly Regex RomanNumeral = new Regex("^(x{0,3})(ix|iv|v?i{0,3})$|^(X{0,3})(IX|IV|V?I{0,3})$", RegexOptions.Compiled);
+        internal static readonly Regex RomanNumeral = new Regex("^(x{0,3})(ix|iv|v?i{0,3})$|^(X{0,3})(IX|IV|V?I{0,3})$", RegexOptions.Compiled);
         private static readonly Regex NumberingLabel = new Regex("^([0-9]+|[A-Za-z])$", RegexOptions.Compiled);
         private static readonly Regex ReferenceLabel = new Regex("^(A?N+(\\.N+)+\\.?|N+A{1,2}|A{1,2}N+(\\.N+)*)$", RegexOptions.Compiled);
 
