@@ -1,6 +1,10 @@
 namespace Symenex.IQ.Build
 {
-    public partial class FilterProcess
+    /// <summary>
+    /// What a processing rule is applied to.
+    /// </summary>
+    public enum FilterProcess
     {
+        Words,
     }
 }

@@ -10,6 +10,7 @@ namespace Symenex.IQ.Build
         string Id { get; }
         string[] PreProcessors { get; }
         eRunScope RunScope { get; }
+        DataResult CachedDataResult { get; }
         DataResult CreateDataResult(string stringCaption, Dispatcher dispatcher);
         void Process(DataResult dataResult, DocumentIQ documentIQ, DataObjectIQ dataObjectIQ, Dispatcher dispatcher);
     }

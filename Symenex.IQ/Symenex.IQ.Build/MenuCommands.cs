@@ -1,6 +1,10 @@
 namespace Symenex.IQ.Build
 {
-    public partial class MenuCommands
+    /// <summary>
+    /// Keys of DataResult.DataDelegates: the tree level whose items offer the commands.
+    /// </summary>
+    public enum MenuCommands
     {
+        GroupCommands = 0,
     }
 }
