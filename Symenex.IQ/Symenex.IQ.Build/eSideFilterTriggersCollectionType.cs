@@ -1,10 +1,15 @@
 namespace Symenex.IQ.Build
 {
+    /// <summary>
+    /// How the triggers of a side filter are kept. StringTriggers and TitleOnly are lists of
+    /// rows (string[] T0..T6); the others are Hashtables keyed by the trigger (T0) holding the
+    /// row. The plain keyed list is named by several callers: those names share the value of
+    /// KeyValuePairTriggers.
+    /// </summary>
     public enum eSideFilterTriggersCollectionType
     {
         Address,
         AutoProcessedReferences,
-        CaseSensitiveEqualityPlain,
         CharactersBinding,
         CharactersTranslated,
         Dates,
@@ -12,25 +17,27 @@ namespace Symenex.IQ.Build
         Filter,
         Full,
         HashtableSingleBigram,
-        Ignore,
         Is_Side_Trigger,
         Item,
-        KeyValuePairTriggers,
-        Location,
         Prefix_Suffix,
         SideFilterTriggers_12_Table,
-        SingleTrigger,
         Special,
         StringTriggers,
-        T0,
-        Terms,
-        Text,
-        Text_Triggers,
         TitleOnly,
         Translations,
         TriggerChangeHistory,
         Triplet,
         Words,
         chars,
+
+        KeyValuePairTriggers,
+        CaseSensitiveEqualityPlain = KeyValuePairTriggers,
+        Ignore = KeyValuePairTriggers,
+        Location = KeyValuePairTriggers,
+        SingleTrigger = KeyValuePairTriggers,
+        T0 = KeyValuePairTriggers,
+        Terms = KeyValuePairTriggers,
+        Text = KeyValuePairTriggers,
+        Text_Triggers = KeyValuePairTriggers,
     }
 }

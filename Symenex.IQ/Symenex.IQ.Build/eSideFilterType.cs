@@ -1,26 +1,22 @@
 namespace Symenex.IQ.Build
 {
+    /// <summary>
+    /// The kind of a side filter (a list of triggers). The user's custom lists are one kind named
+    /// by several callers: those names share the value of Ignored.
+    /// </summary>
     public enum eSideFilterType
     {
         Acts,
-        AgainstSelf,
         CharacterMap,
         Characters,
-        CommonPLChar,
         Compare,
-        Customization,
         Date,
-        DocumentSpecificRules,
         Dynamic,
         DynamicGroup,
         Editing_Mistake_Exclusion,
-        ExcludedPermNoTermsFDupes,
         Filter,
         FilterCharacterEquivalence,
         FilterTermsUsedNotDefined,
-        Ignore,
-        Ignored,
-        Ignored_Errors_And_Terms,
         Math_And_Symbols,
         Names,
         OutsideLegislationContentTriggers,
@@ -34,8 +30,18 @@ namespace Symenex.IQ.Build
         SideFilters_PreProcessors,
         SideFilters_Pronouns,
         State,
-        TermsDefinedAfterUsed,
         Terms_Used_Not_Defined,
         UKAddress,
+
+        /// <summary>The user's custom lists (items ignored for the current user).</summary>
+        Ignored,
+        AgainstSelf = Ignored,
+        Customization = Ignored,
+        CommonPLChar = Ignored,
+        DocumentSpecificRules = Ignored,
+        ExcludedPermNoTermsFDupes = Ignored,
+        Ignore = Ignored,
+        Ignored_Errors_And_Terms = Ignored,
+        TermsDefinedAfterUsed = Ignored,
     }
 }
