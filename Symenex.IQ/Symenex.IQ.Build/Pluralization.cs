@@ -22,9 +22,10 @@ namespace Symenex.IQ.Build
         }
 
         /// <summary>
-        /// The term's forms, each as its words (spaces included), the term itself first: the
-        /// plural and the singular of its last word, or, for a term ending in a plural marker
-        /// such as "Party(ies)", the term without the marker and with it applied.
+        /// The term's forms, each as its words (spaces included), the term itself first: with
+        /// its last word in the singular when it is plural, else in the plural; or, for a term
+        /// ending in a plural marker such as "Party(ies)", the term without the marker and with
+        /// it applied.
         /// </summary>
         public static List<List<string>> GetForms(List<string> words, ICollection<string> definedTexts, PluralizationType pluralizationType)
         {
@@ -52,15 +53,10 @@ namespace Symenex.IQ.Build
                 int index = words.FindLastIndex(word => word.Length > 0 && char.IsLetter(word[word.Length - 1]));
                 if (index >= 0)
                 {
-                    foreach (string form in new[] { Plural(words[index]), Singular(words[index]) })
-                    {
-                        if (form != words[index])
-                        {
-                            var formWords = new List<string>(words);
-                            formWords[index] = form;
-                            forms.Add(formWords);
-                        }
-                    }
+                    string singular = Singular(words[index]);
+                    var formWords = new List<string>(words);
+                    formWords[index] = singular != words[index] ? singular : Plural(words[index]);
+                    forms.Add(formWords);
                 }
             }
             var result = new List<List<string>>();
