@@ -178,6 +178,31 @@ namespace Symenex.IQ.Build
                 return (TermDefinitionRow)NewRow();
             }
 
+            /// <summary>
+            /// A new row, not yet added, for a defined-term description: its casing, formatting,
+            /// and its prefix and suffix split into the bracket pair and the quote pair.
+            /// </summary>
+            public TermDefinitionRow NewTermDefinitionRow(DescriptionIQ description)
+            {
+                string prefix = description.PatternPrefix;
+                string suffix = description.PatternSuffix;
+                string brackets = string.Empty;
+                if (prefix.Length > 0 && suffix.Length > 0 && "([{".IndexOf(prefix[0]) >= 0)
+                {
+                    brackets = prefix.Substring(0, 1) + suffix.Substring(suffix.Length - 1);
+                    prefix = prefix.Substring(1);
+                    suffix = suffix.Substring(0, suffix.Length - 1);
+                }
+                TermDefinitionRow row = NewTermDefinitionRow();
+                row.FullCapitalization = description.Uppercase;
+                row.Bold = description.Bold;
+                row.Italic = description.Italic;
+                row.Underlined = description.Underline;
+                row.EnclosingBrackets = brackets;
+                row.EnclosingQuotes = prefix + suffix;
+                return row;
+            }
+
             protected override Type GetRowType()
             {
                 return typeof(TermDefinitionRow);
