@@ -150,7 +150,7 @@ namespace Symenex.Filters
             }
             else
             {
-                this.DataObjectIQ.DataDescriptions[Id] = stringCaption;
+                DataObjectIQ.DataDescriptions[Id] = stringCaption;
             }
 
             dataResult.Header = DataObjectIQ.GetTitleDescription(DataObjectIQ.DataDescriptions, Id, string.Empty);
@@ -443,7 +443,7 @@ namespace Symenex.Filters
 
             var characterMap =
                 (Hashtable)
-                this.DataObjectIQ.SideFilters[eSideFilterType.FilterCharacterEquivalence]["CharacterMap"][
+                DataObjectIQ.SideFilters[eSideFilterType.FilterCharacterEquivalence]["CharacterMap"][
                     eSideFilterTriggersCollectionType.Special];
             for (int i = 0; i < referencesList.Count; i++)
             {

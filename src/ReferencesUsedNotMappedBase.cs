@@ -217,7 +217,7 @@ namespace Symenex.Filters
                 = numberingEngine.NumberingElementsByPattern;
             Dictionary<string, List<NumberingElement>> numberingElementsByRawPatternNoPunctuation 
                 = numberingEngine.NumberingElementsByRawPatternNoPunctuation;
-            List<NumberingElement> listAllNumberingElements_UnUsed = numberingEngine.AllNumberingElements;
+            var listAllNumberingElements_UnUsed = numberingEngine.AllNumberingElements;
             Dictionary<NumberingElement, int> allNumberingElementsIndexByNumberingElement 
                 = numberingEngine.AllNumberingElementsIndexByNumberingElement;
             List<NumberingElement> listNumberingElementKeys = allNumberingElementsIndexByNumberingElement.Keys.ToList();
