@@ -70,6 +70,8 @@ namespace Symenex.Example
             DocumentIQ = new DocumentIQ(Document);
             DataObjectIQ = new DataObjectIQ();
             DataObjectIQ.SetRunData("rd_documentfullname", Document.FullName);
+            DataObjectIQ.SetRunData("rd_list_paragraphs_to_process", DocumentIQ.StoriesParagraphsAll);
+            DataObjectIQ.LoggingEnabled = Environment.GetEnvironmentVariable("SYMENEX_LOG_FILE") != null;
         }
 
         public Document Document { get; private set; }
@@ -119,7 +121,7 @@ namespace Symenex.Example
                 Type type = FiltersAssembly.GetTypes().First(t => !t.IsAbstract && typeof(IPreProcessor).IsAssignableFrom(t) && t.Name == id);
                 var preProcessor = (IPreProcessor)Activator.CreateInstance(type, true);
                 RunPreProcessors(preProcessor.PreProcessors, done);
-                preProcessor.Process(DocumentIQ, DocumentIQ.StoriesParagraphs, DataObjectIQ, _dispatcher);
+                preProcessor.Process(DocumentIQ, DocumentIQ.StoriesParagraphsAll, DataObjectIQ, _dispatcher);
             }
         }
 
