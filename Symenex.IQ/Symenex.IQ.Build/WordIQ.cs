@@ -137,11 +137,12 @@ namespace Symenex.IQ.Build
         }
 
         /// <summary>
-        /// Letters with inner full stops ("U.S", "e.g") or a known abbreviation ("Mr", "Ltd").
+        /// Starts with an upper case letter and has inner full stops ("U.S", "P.O") or is a known
+        /// abbreviation ("Mr", "Ltd").
         /// </summary>
         public bool Abbreviation
         {
-            get { return WordType == eWordType.Word && (Text.IndexOf('.') > 0 || KnownAbbreviations.Contains(Text)); }
+            get { return WordType == eWordType.Word && char.IsUpper(Text[0]) && (Text.IndexOf('.') > 0 || KnownAbbreviations.Contains(Text)); }
         }
 
         /// <summary>
