@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Symenex.IQ.Build
 {
@@ -9,6 +10,14 @@ namespace Symenex.IQ.Build
     {
         public Words(IEnumerable<TextExtendedIQ> texts) : base(texts)
         {
+        }
+
+        /// <summary>
+        /// The plain texts joined.
+        /// </summary>
+        public override string ToString()
+        {
+            return string.Concat(this.Select(text => text.Text));
         }
     }
 }
