@@ -37,7 +37,7 @@ namespace Symenex.IQ.Build.Numbering
         /// <summary>The kind of each part of the full path, e.g. Numeric, Numeric, LowerLetter.</summary>
         public List<string> PatternArrayRawNoPunctuationTypes { get; set; }
 
-        /// <summary>The paragraph's left indent; the document model gives none, so 0.</summary>
+        /// <summary>The paragraph's left indent (its own or its list level's).</summary>
         public float Indent { get; set; }
 
         /// <summary>The level as the user sees it, 1 for the outermost.</summary>

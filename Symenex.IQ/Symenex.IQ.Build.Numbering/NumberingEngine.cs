@@ -179,6 +179,8 @@ namespace Symenex.IQ.Build.Numbering
             _listNums.Clear();
             _problems.Clear();
 
+            // Typed labels make one hierarchy, each Word list another.
+            var stacks = new Dictionary<int, List<Level>>();
             var stack = new List<Level>();
             foreach (ParagraphIQ paragraph in _documentIQ.StoriesParagraphsAll)
             {
@@ -192,6 +194,11 @@ namespace Symenex.IQ.Build.Numbering
                 NumberingElement element = ReadParagraphLabel(paragraph, text, offsets, out labelEnd);
                 if (element != null)
                 {
+                    if (!stacks.TryGetValue(element.NumId, out stack))
+                    {
+                        stack = new List<Level>();
+                        stacks.Add(element.NumId, stack);
+                    }
                     Place(element, stack);
                     _paragraphElements[paragraph] = element;
                     Add(element, paragraph);
@@ -262,6 +269,7 @@ namespace Symenex.IQ.Build.Numbering
             }
             element.Paragraph = paragraph;
             element.PStyle = paragraph.StyleName ?? string.Empty;
+            element.Indent = paragraph.Indent;
             return element;
         }
 
@@ -388,7 +396,7 @@ namespace Symenex.IQ.Build.Numbering
             NumberingElement parent = element.Parent;
             element.FullParts = new List<NumberingElement.Part>();
             if (parent != null && parent.Keyword == null && element.Keyword == null && !element.Parts[0].Dotted
-                && !(parent.FullParts.Count <= element.Parts.Count && parent.FullParts.Select((p, i) => p.SameValue(element.Parts[i])).All(b => b)))
+                && !(parent.FullParts.Count < element.Parts.Count && parent.FullParts.Select((p, i) => p.SameValue(element.Parts[i])).All(b => b)))
             {
                 element.FullParts.AddRange(parent.FullParts);
             }
@@ -438,6 +446,7 @@ namespace Symenex.IQ.Build.Numbering
                 element.T = match.Value;
                 element.Paragraph = paragraph;
                 element.PStyle = paragraph.StyleName ?? string.Empty;
+                element.Indent = paragraph.Indent;
                 element.PositionInParagraph = match.Index;
                 element.Words = GetWords(paragraph, offsets, match.Index, match.Index + match.Length);
                 element.Parent = parent;
