@@ -308,7 +308,7 @@ namespace Microsoft.Office.Interop.Word
                     Hidden = Toggle(properties, characterStyleId, paragraphStyleId, p => p.GetFirstChild<W.Vanish>()),
                     Underline = Underlined(properties, characterStyleId, paragraphStyleId),
                     Color = properties != null && properties.Color != null ? properties.Color.Val.Value : null,
-                    Highlight = properties != null && properties.Highlight != null ? properties.Highlight.Val.Value.ToString() : null
+                    Highlight = properties != null && properties.Highlight != null ? properties.Highlight.Val.InnerText : null
                 });
             }
         }
@@ -436,7 +436,7 @@ namespace Microsoft.Office.Interop.Word
             string label = current.LevelText.Val.Value;
             for (int i = 0; i <= ilvl; i++)
             {
-                string format = levels[i] != null && levels[i].NumberingFormat != null ? levels[i].NumberingFormat.Val.Value.ToString() : "decimal";
+                string format = levels[i] != null && levels[i].NumberingFormat != null ? levels[i].NumberingFormat.Val.InnerText : "decimal";
                 label = label.Replace("%" + (i + 1), Format(Math.Max(counters[i], Start(instance, levels[i], i)), format));
             }
             paragraph.ListString = label;
