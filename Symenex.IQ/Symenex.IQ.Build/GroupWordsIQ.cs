@@ -503,7 +503,8 @@ namespace Symenex.IQ.Build
             }
             else
             {
-                dispatcher.Invoke(action);
+                // The (priority, delegate) overload is the one mono's WindowsBase has too.
+                dispatcher.Invoke(DispatcherPriority.Normal, action);
             }
         }
 
