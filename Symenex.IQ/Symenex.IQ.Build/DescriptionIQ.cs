@@ -122,7 +122,8 @@ namespace Symenex.IQ.Build
         public Dictionary<GroupWordsIQ, Dictionary<GroupWordsIQ, GroupWordsIQ>> Instances { get; private set; }
 
         /// <summary>
-        /// Per definition, the occurrences that do not match it exactly (e.g. in another case).
+        /// Per definition, the occurrences that do not match it exactly (e.g. in another case);
+        /// every definition has an entry.
         /// </summary>
         public Dictionary<GroupWordsIQ, Dictionary<GroupWordsIQ, GroupWordsIQ>> InstancesOff { get; private set; }
 
@@ -135,7 +136,7 @@ namespace Symenex.IQ.Build
         }
 
         /// <summary>
-        /// Adds a definition (with an empty instance list) unless an equal one is there already;
+        /// Adds a definition (with empty instance lists) unless an equal one is there already;
         /// duplicated tells which.
         /// </summary>
         public void AddDefinitionLock(GroupWordsIQ definition, ref bool duplicated)
@@ -210,8 +211,8 @@ namespace Symenex.IQ.Build
                 foreach (GroupWordsIQ definition in Definitions)
                 {
                     Instances[definition] = new Dictionary<GroupWordsIQ, GroupWordsIQ>();
+                    InstancesOff[definition] = new Dictionary<GroupWordsIQ, GroupWordsIQ>();
                 }
-                InstancesOff.Clear();
             }
         }
 
@@ -219,6 +220,7 @@ namespace Symenex.IQ.Build
         {
             Definitions.Add(definition);
             Instances[definition] = new Dictionary<GroupWordsIQ, GroupWordsIQ>();
+            InstancesOff[definition] = new Dictionary<GroupWordsIQ, GroupWordsIQ>();
             definition.ParentDescription = this;
         }
 
