@@ -118,7 +118,13 @@ namespace Symenex.Example
                 {
                     continue;
                 }
-                Type type = FiltersAssembly.GetTypes().First(t => !t.IsAbstract && typeof(IPreProcessor).IsAssignableFrom(t) && t.Name == id);
+                Type type = FiltersAssembly.GetTypes().FirstOrDefault(t => !t.IsAbstract && typeof(IPreProcessor).IsAssignableFrom(t) && t.Name == id);
+                if (type == null)
+                {
+                    // Another pack of the add-in provides it; this pack doesn't.
+                    Console.Error.WriteLine("preprocessor " + id + " is not in this pack: skipped");
+                    continue;
+                }
                 var preProcessor = (IPreProcessor)Activator.CreateInstance(type, true);
                 RunPreProcessors(preProcessor.PreProcessors, done);
                 preProcessor.Process(DocumentIQ, DocumentIQ.StoriesParagraphsAll, DataObjectIQ, _dispatcher);

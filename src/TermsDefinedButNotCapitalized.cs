@@ -147,7 +147,7 @@ namespace Symenex.Filters
                     {
                         foreach (var item in descriptionIQ.Instances)
                         {
-                            if (item.Key.Type == eGroupWordsIQType.XmlRuns)
+                            if (item.Key.Type == eGroupWordsIQType.GroupWordsIQTypeSingularWithDefCapitalized)
                             {
                                 // Instances whose value list is non-empty are skipped; only
                                 // entries with an empty list become results.

@@ -160,7 +160,7 @@ namespace Symenex.Filters
             descriptionsIQ.AddRange(
                 DataObjectIQ.GetRunDescriptions(eDescriptionType.Global));
             descriptionsIQ.AddRange(
-                DataObjectIQ.GetRunDescriptions(eDescriptionType.Definition));
+                DataObjectIQ.GetRunDescriptions(eDescriptionType.DefinitionTerm));
 
             // Results are marked before loading and unmarked ones released afterwards, so terms no
             // longer found leave the GUI.
@@ -184,7 +184,7 @@ namespace Symenex.Filters
 
             foreach (var descriptionIQ in descriptionsIQ)
             {
-                if (descriptionIQ.DescriptionType == eDescriptionType.Definition)
+                if (descriptionIQ.DescriptionType == eDescriptionType.DefinitionTerm)
                 {
                     descriptionIQDefinition = descriptionIQ; // there is only 1 Definition Description
                     if (descriptionIQDefinition.Instances.Count > 0)

@@ -13,7 +13,6 @@ namespace Symenex.IQ.Build
         ClientProvided = DefinedTerm,
         Definition = DefinedTerm,
         Global = DefinedTerm,
-        IgnoredWords = DefinedTerm,
         MainDefinition = DefinedTerm,
         Markers = DefinedTerm,
         TOC = DefinedTerm,
@@ -34,5 +33,8 @@ namespace Symenex.IQ.Build
         Table = 5,
         TermType = 6,
         Text = 7,
+
+        /// <summary>Words the user marked as incomplete items; the product data has none.</summary>
+        IgnoredWords = 8,
     }
 }
