@@ -15,7 +15,12 @@ namespace Symenex.IQ.Build
         /// <summary>
         /// The words of every occurrence of phrase in the paragraphs, in document order. The
         /// phrase is split into words as paragraphs are, and matched word by word, so it matches
-        /// whole words only; how words compare depends on compareType.
+        /// whole words only. Words compare by compareType: exactly (CompareExact, and
+        /// eCharacters_Including_FormattingAndSpaces), with case (CaseSensitive, MacthCase, Equal,
+        /// IdSearch), without case (Text, Normal, DefaultKeyWordsMatch, CompletePhrase; IsCapitalized
+        /// also wants a capitalized first word), or without case and accents
+        /// (TextCaseDiacriticBasedOnDocumentProperties); but for the exact ones any run of spaces
+        /// matches any other, and non-breaking spaces and hyphens match plain ones.
         /// </summary>
         public static List<WordIQ> ApplyFilters(List<ParagraphIQ> paragraphsIQ, string phrase, eCompareType compareType)
         {
@@ -153,6 +158,7 @@ namespace Symenex.IQ.Build
             }
             switch (compareType)
             {
+                case eCompareType.Text:
                 case eCompareType.Normal:
                 case eCompareType.DefaultKeyWordsMatch:
                 case eCompareType.CompletePhrase:
