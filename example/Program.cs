@@ -5,6 +5,8 @@ using System.Reflection;
 using System.Windows.Threading;
 using Symenex.Filters;
 using Symenex.Filters.SettingsAssistant;
+using Symenex.Helpers.Events;
+using Symenex.Helpers.Events.Arguments;
 using Symenex.IQ.Build;
 using Symenex.IQ.Build.SettingsAssistant;
 using Unity;
@@ -70,7 +72,7 @@ namespace Symenex.Example
             DocumentIQ = new DocumentIQ(Document);
             DataObjectIQ = new DataObjectIQ();
             DataObjectIQ.SetRunData("rd_documentfullname", Document.FullName);
-            DataObjectIQ.SetRunData("rd_list_paragraphs_to_process", DocumentIQ.StoriesParagraphsAll);
+            DataObjectIQ.SetDocumentRunData(DocumentIQ);
             DataObjectIQ.LoggingEnabled = Environment.GetEnvironmentVariable("SYMENEX_LOG_FILE") != null;
         }
 
@@ -219,12 +221,22 @@ namespace Symenex.Example
                 return;
             }
             var settings = (IDefinedTermsRecommendedSettings)assistant.Run(DataObjectIQ, DocumentIQ);
-            output.WriteLine("recommended descriptions:");
-            foreach (DescriptionIQ description in settings.Descriptions)
+            if (settings == null)
             {
-                output.WriteLine(string.Format("  {0} bold={1} italic={2} underline={3} definitions={4}", description.PatternPrefix + "|" + description.PatternSuffix, description.Bold, description.Italic, description.Underline, description.Definitions.Count));
+                output.WriteLine("settings assistant: nothing to recommend");
             }
-            settings.Finish(false);
+            else
+            {
+                output.WriteLine("recommended descriptions:");
+                foreach (DescriptionIQ description in settings.Descriptions)
+                {
+                    output.WriteLine(string.Format("  {0}term{1} bold={2} italic={3} underline={4} definitions={5}", description.PatternPrefix, description.PatternSuffix, description.Bold, description.Italic, description.Underline, description.Definitions.Count));
+                }
+                var table = new TermDefinitionStorage().TermDefinition;
+                settings.Save(settings.Descriptions.Select(description => table.NewTermDefinitionRow(description)).ToList());
+                settings.Finish(false);
+            }
+            container.Resolve<IHandle<DocumentBeforeCloseArgs>>("DefinedTermsSettingsAssistant").Handle(new DocumentBeforeCloseArgs(Document.FullName));
             output.WriteLine("saved to " + TermDefinitionStorage.USER_DATA_STORAGE_FILE);
         }
     }
