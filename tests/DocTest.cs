@@ -122,19 +122,20 @@ namespace Symenex.Tests
         public DataResult Result { get; private set; }
 
         /// <summary>
-        /// "parent" for each parent and "parent/child" for each child, in order.
+        /// "parent" for each parent and "parent/child" for each child, in order (texts trimmed: a
+        /// paragraph's text ends in its mark).
         /// </summary>
         public List<string> Tree
         {
             get
             {
-                return Result.Results.Keys.ToList().SelectMany(parent => new[] { parent.Text }.Concat(parent.Children.Keys.ToList().Select(child => parent.Text + "/" + child.Text))).ToList();
+                return Result.Results.Keys.ToList().SelectMany(parent => new[] { parent.Text.Trim() }.Concat(parent.Children.Keys.ToList().Select(child => parent.Text.Trim() + "/" + child.Text.Trim()))).ToList();
             }
         }
 
         public List<string> Parents
         {
-            get { return Result.Results.Keys.Select(parent => parent.Text).ToList(); }
+            get { return Result.Results.Keys.Select(parent => parent.Text.Trim()).ToList(); }
         }
 
         /// <summary>
