@@ -5,8 +5,6 @@ using System.Linq;
 using System.Windows.Threading;
 using Symenex.Filters.IgnoredTerms;
 using Symenex.IQ.Build;
-using Symenex.IQ.Build.Extensions;
-using Symenex.IQ.Build.LogHelpers;
 using Symenex.IQ.Build.Numbering;
 
 namespace Symenex.Filters

@@ -1,7 +1,6 @@
 namespace Symenex.Filters
 {
     using IQ.Build;
-    using Symenex.IQ.Build.BuildIQ;
     using IQ.Extensions.IgnoredItem;
     using Filters.IgnoredTerms;
     using IQ.Build.Extensions;

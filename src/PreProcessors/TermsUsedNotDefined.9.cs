@@ -6,9 +6,7 @@ namespace Symenex.Filters.PreProcessors
     using System.Runtime;
     using System.Text;
     using System.Collections;
-    using Symenex.Extensions;
     using System.Collections.Generic;
-    using Symenex.IQ.Build.Utils;
     using Symenex.IQ.Build;
 
     public partial class TermsUsedNotDefined : IPreProcessor

@@ -3,7 +3,6 @@
 using System.Collections;
 using Unity;
 using Symenex.IQ.Build;
-using Symenex.IQ.Extensions.ChangeProvider;
 
 #endregion
 

@@ -1,1 +1,0 @@
-namespace Symenex.Extensions { internal class Placeholder { } }

@@ -1,1 +1,0 @@
-namespace Symenex.Helpers { internal class Placeholder { } }

@@ -1,1 +1,0 @@
-namespace Symenex.IQ.Build.BuildIQ { internal class Placeholder { } }

@@ -1,1 +1,0 @@
-namespace Symenex.IQ.Build.Extensions { internal class Placeholder { } }

@@ -1,1 +1,0 @@
-namespace Symenex.IQ.Build.LogHelpers { internal class Placeholder { } }

@@ -1,1 +1,0 @@
-namespace Symenex.IQ.Build.Utils { internal class Placeholder { } }

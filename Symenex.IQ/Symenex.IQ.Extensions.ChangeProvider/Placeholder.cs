@@ -1,1 +1,0 @@
-namespace Symenex.IQ.Extensions.ChangeProvider { internal class Placeholder { } }
