@@ -3,7 +3,6 @@ namespace Symenex.Filters
     using IQ.Build;
     using IQ.Extensions.IgnoredItem;
     using Filters.IgnoredTerms;
-    using IQ.Build.Extensions;
     using Properties;
     using System;
     using System.Collections;
