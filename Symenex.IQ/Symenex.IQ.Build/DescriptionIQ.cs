@@ -255,24 +255,4 @@ namespace Symenex.IQ.Build
             return dictionary;
         }
     }
-
-    /// <summary>
-    /// The out forms of the DescriptionIQ add methods (the same methods, for callers that pass
-    /// fresh flags).
-    /// </summary>
-    public static class DescriptionIQOutExtensions
-    {
-        public static void AddDefinitionLock(this DescriptionIQ descriptionIQ, GroupWordsIQ definition, out bool duplicated)
-        {
-            duplicated = false;
-            descriptionIQ.AddDefinitionLock(definition, ref duplicated);
-        }
-
-        public static void AddDefinitionInstance(this DescriptionIQ descriptionIQ, GroupWordsIQ definition, out bool definitionExisted, GroupWordsIQ instance, out bool instanceExisted)
-        {
-            definitionExisted = false;
-            instanceExisted = false;
-            descriptionIQ.AddDefinitionInstance(definition, ref definitionExisted, instance, ref instanceExisted);
-        }
-    }
 }

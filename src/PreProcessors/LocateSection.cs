@@ -275,7 +275,7 @@ namespace Symenex.Filters.PreProcessors
                                 newGroupWordsIQ.StateChanged += StateChanged;
 
                                 bool exists = false;
-                                descriptionIQ.AddDefinitionLock(newGroupWordsIQ, out exists);
+                                descriptionIQ.AddDefinitionLock(newGroupWordsIQ, ref exists);
                                 // When an equal definition already exists the new group is
                                 // discarded; the instance call below still receives it.
                                 if (exists)
@@ -293,7 +293,7 @@ namespace Symenex.Filters.PreProcessors
                                 GroupWordsIQ groupWordsIQ = new GroupWordsIQ(words, eGroupWordsIQType.EDefinitionWord, dispatcher);
                                 // The instance spans from the first word after the heading to the
                                 // last word of the last matching paragraph.
-                                descriptionIQ.AddDefinitionInstance(newGroupWordsIQ, out exists, groupWordsIQ, out exists2);
+                                descriptionIQ.AddDefinitionInstance(newGroupWordsIQ, ref exists, groupWordsIQ, ref exists2);
                                 if (exists2)
                                 {
                                     groupWordsIQ.Dispose();
