@@ -122,15 +122,17 @@ namespace Symenex.Tests
         public DataResult Result { get; private set; }
 
         /// <summary>
-        /// "parent" for each parent and "parent/child" for each child, in order (texts trimmed: a
+        /// Each item as its path of texts ("parent", "parent/child"...), in order; texts trimmed (a
         /// paragraph's text ends in its mark).
         /// </summary>
         public List<string> Tree
         {
-            get
-            {
-                return Result.Results.Keys.ToList().SelectMany(parent => new[] { parent.Text.Trim() }.Concat(parent.Children.Keys.ToList().Select(child => parent.Text.Trim() + "/" + child.Text.Trim()))).ToList();
-            }
+            get { return Paths(Result.Results.Keys.ToList(), string.Empty).ToList(); }
+        }
+
+        private static IEnumerable<string> Paths(List<GroupWordsIQ> items, string prefix)
+        {
+            return items.SelectMany(item => new[] { prefix + item.Text.Trim() }.Concat(Paths(item.Children.Keys.ToList(), prefix + item.Text.Trim() + "/")));
         }
 
         public List<string> Parents

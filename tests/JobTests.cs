@@ -70,8 +70,8 @@ namespace Symenex.Tests
         [Fact]
         public void J08_TermsDefinedButNotCapitalized()
         {
-            var check = new Check(Docx("\"goods\" means the products sold.", "The goods are delivered."), "TermsDefinedButNotCapitalized");
-            Assert.Equal(new[] { "goods" }, check.Tree);
+            var check = new Check(Docx("\"purchase Price\" means the price.", "The purchase Price is paid."), "TermsDefinedButNotCapitalized");
+            Assert.Equal(new[] { "purchase Price" }, check.Tree);
         }
 
         [Fact]
@@ -163,7 +163,7 @@ namespace Symenex.Tests
         public void J20_ProperNouns()
         {
             var check = new Check(Docx("The goods are sold by ABC Limited in London."), "ProperNouns");
-            Assert.Equal(new[] { "Companies", "Companies/ABC Limited", "Places", "Places/London" }, check.Tree);
+            Assert.Equal(new[] { "Companies", "Companies/ABC Limited", "Companies/ABC Limited/ABC Limited", "Places", "Places/London", "Places/London/London" }, check.Tree);
         }
     
         private const string UsedNotDefined = "TermsUsedNotDefined";
