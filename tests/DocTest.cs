@@ -59,6 +59,11 @@ namespace Symenex.Tests
                     table = null;
                     body.Append(Paragraph(line));
                 }
+                if (table != null)
+                {
+                    // Word always ends a body with a paragraph.
+                    body.Append(new W.Paragraph());
+                }
                 main.Document = new W.Document(body);
                 main.AddNewPart<NumberingDefinitionsPart>().Numbering = new W.Numbering(
                     new W.AbstractNum(Level(0, "%1.", "decimal"), Level(1, "%1.%2", "decimal"), Level(2, "(%3)", "lowerLetter")) { AbstractNumberId = 1 },
@@ -122,8 +127,8 @@ namespace Symenex.Tests
         public DataResult Result { get; private set; }
 
         /// <summary>
-        /// Each item as its path of texts ("parent", "parent/child"...), in order; texts trimmed (a
-        /// paragraph's text ends in its mark).
+        /// Each item as its path of texts ("parent", "parent/child"...), in order; white space
+        /// trimmed and runs of it read as one space (a paragraph's text ends in its mark).
         /// </summary>
         public List<string> Tree
         {
@@ -132,12 +137,17 @@ namespace Symenex.Tests
 
         private static IEnumerable<string> Paths(List<GroupWordsIQ> items, string prefix)
         {
-            return items.SelectMany(item => new[] { prefix + item.Text.Trim() }.Concat(Paths(item.Children.Keys.ToList(), prefix + item.Text.Trim() + "/")));
+            return items.SelectMany(item => new[] { prefix + Text(item) }.Concat(Paths(item.Children.Keys.ToList(), prefix + Text(item) + "/")));
+        }
+
+        private static string Text(GroupWordsIQ item)
+        {
+            return Regex.Replace(item.Text.Trim(), @"\s+", " ");
         }
 
         public List<string> Parents
         {
-            get { return Result.Results.Keys.Select(parent => parent.Text.Trim()).ToList(); }
+            get { return Result.Results.Keys.Select(Text).ToList(); }
         }
 
         /// <summary>
