@@ -96,16 +96,22 @@ namespace Symenex.IQ.Build
         }
 
         /// <summary>
-        /// The words' text joined as it stands in the document.
+        /// The words' text joined as it stands in the document: spaces between two words of the
+        /// group that the group itself skips (a term collected without its spaces) are kept.
         /// </summary>
         public string TextFromWords
         {
             get
             {
                 var text = new StringBuilder();
-                foreach (WordIQ word in _words)
+                for (int i = 0; i < _words.Count; i++)
                 {
-                    text.Append(word.Text);
+                    WordIQ gap = i > 0 ? _words[i - 1].NextWord : null;
+                    if (gap != null && gap != _words[i] && gap.WordType == eWordType.Space && gap.NextWord == _words[i])
+                    {
+                        text.Append(gap.Text);
+                    }
+                    text.Append(_words[i].Text);
                 }
                 return text.ToString();
             }
