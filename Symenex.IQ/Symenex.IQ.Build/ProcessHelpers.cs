@@ -115,7 +115,8 @@ namespace Symenex.IQ.Build
 
         /// <summary>
         /// Finds the definition clause of each defined term: the sentence around an inline
-        /// definition ("IL"), the paragraph of one in a definitions section or a table. The tree
+        /// definition ("IL", without the spaces before it), the paragraph of one in a definitions
+        /// section or a table. The tree
         /// of LoadResultsTermsDefinedCatalogInstances shows it first under the term.
         /// </summary>
         public static void FindDefinitionsForDefinedTerms(List<GroupWordsIQ> definitions)
@@ -129,7 +130,7 @@ namespace Symenex.IQ.Build
                 List<WordIQ> words = definition.Identifier == "IL"
                     ? definition.FirstWord.Sentence.Words
                     : definition.FirstWord.Sentence.Paragraph.WordsAll;
-                List<WordIQ> clause = words.Where(w => w.WordType != eWordType.LineBreak).ToList();
+                List<WordIQ> clause = words.Where(w => w.WordType != eWordType.LineBreak).SkipWhile(w => w.WordType == eWordType.Space).ToList();
                 DefinitionClauses.Remove(definition);
                 DefinitionClauses.Add(definition, clause.Count > 0 ? clause : definition.Words);
             }
