@@ -116,8 +116,8 @@ namespace Symenex.IQ.Build
         /// <summary>
         /// Finds the definition clause of each defined term: the sentence around an inline
         /// definition ("IL", without the spaces before it), the paragraph of one in a definitions
-        /// section or a table. The tree
-        /// of LoadResultsTermsDefinedCatalogInstances shows it first under the term.
+        /// section or a table. The tree of LoadResultsTermsDefinedCatalogInstances shows it first
+        /// under the term.
         /// </summary>
         public static void FindDefinitionsForDefinedTerms(List<GroupWordsIQ> definitions)
         {
