@@ -98,8 +98,8 @@ namespace Symenex.IQ.Build
                     added.Parent = null;
                     Results.Add(added, added);
                     GroupWordsIQ.InsertSorted(ResultsWatch, added, ResultComparisonGroups);
+                    added.SetTree(this, 0);
                 }
-                added.SetTree(this, 0);
                 added.ExistsInCurrentResult = true;
             });
             groupWordsIQ = added;
