@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -98,8 +97,8 @@ namespace Symenex.IQ.Build
                     added.Parent = null;
                     Results.Add(added, added);
                     GroupWordsIQ.InsertSorted(ResultsWatch, added, ResultComparisonGroups);
+                    added.SetTree(this, 0);
                 }
-                added.SetTree(this, 0);
                 added.ExistsInCurrentResult = true;
             });
             groupWordsIQ = added;
