@@ -15,6 +15,9 @@ namespace Symenex.IQ.Build.Numbering
         /// <summary>Product data key of the numbering keywords ("Section", "Clause", "Schedule"...).</summary>
         internal const string DATA_NUMBERING_KEYWORDS = "NumberingKeyWords";
 
+        /// <summary>Product data key of the numbering keywords that name a part of the document ("Schedule", "Part"...).</summary>
+        internal const string DATA_HEADING_KEYWORDS = "HeadingKeyWords";
+
         /// <summary>Product data key of the phrases that introduce a reference, the default of the run's list.</summary>
         internal const string DATA_REFERENCE_KEYWORDS = "rd_reference_phrases";
 
@@ -39,6 +42,7 @@ namespace Symenex.IQ.Build.Numbering
 
         private static Hashtable _hashtableNumberingKeyWords;
         private static Hashtable _hashtableReferenceKeyWords;
+        private static Hashtable _hashtableHeadingKeyWords;
 
         /// <summary>
         /// The words that name a numbered part of a document ("section", "clause", "article",
@@ -57,6 +61,15 @@ namespace Symenex.IQ.Build.Numbering
         public static Hashtable HashtableReferenceKeyWords
         {
             get { return _hashtableReferenceKeyWords ?? (_hashtableReferenceKeyWords = LoadKeyWords(DATA_REFERENCE_KEYWORDS)); }
+        }
+
+        /// <summary>
+        /// The keyword (singular, lower case) names a part of the document with a heading of its
+        /// own ("schedule", "part"), never a clause: "Schedule 2" is no clause 2.
+        /// </summary>
+        internal static bool IsHeadingKeyWord(string keyword)
+        {
+            return (_hashtableHeadingKeyWords ?? (_hashtableHeadingKeyWords = LoadKeyWords(DATA_HEADING_KEYWORDS))).ContainsKey(keyword);
         }
 
         /// <summary>A roman numeral such as "iv" or "XII", in either case.</summary>

@@ -179,9 +179,11 @@ namespace Symenex.IQ.Build.Numbering
             _listNums.Clear();
             _problems.Clear();
 
-            // Typed labels make one hierarchy, each Word list another.
+            // Typed labels make one hierarchy, each Word list another; the last heading with a
+            // keyword ("Schedule 2") holds the outermost labels of any hierarchy that follow it.
             var stacks = new Dictionary<int, List<Level>>();
             var stack = new List<Level>();
+            NumberingElement heading = null;
             foreach (ParagraphIQ paragraph in _documentIQ.StoriesParagraphsAll)
             {
                 if (paragraph.InsideTable || (_dictionaryParagraphsExclusions != null && _dictionaryParagraphsExclusions.ContainsKey(paragraph.Position.ParagraphPositionHash)))
@@ -200,6 +202,14 @@ namespace Symenex.IQ.Build.Numbering
                         stacks.Add(element.NumId, stack);
                     }
                     Place(element, stack);
+                    if (element.Keyword != null)
+                    {
+                        heading = element;
+                    }
+                    else if (element.Parent == null)
+                    {
+                        element.Parent = heading;
+                    }
                     _paragraphElements[paragraph] = element;
                     Add(element, paragraph);
                 }

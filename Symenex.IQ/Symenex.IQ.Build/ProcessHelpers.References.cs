@@ -107,8 +107,9 @@ namespace Symenex.IQ.Build
         }
 
         /// <summary>
-        /// The numbering elements the reference points to; null if none. A keyword that names
-        /// headings ("Schedule 2", "Article 5") matches those first. A number in brackets
+        /// The numbering elements the reference points to; null if none. A keyword matches the
+        /// headings with it ("Schedule 2", "Article 5") first; one that names a part of the
+        /// document ("Schedule") matches nothing else. A number in brackets
         /// ("paragraph (b)") is first looked up under the clause the reference stands in and its
         /// parents ("5.2(b)", then "5(b)"), then as a full path.
         /// </summary>
@@ -132,6 +133,10 @@ namespace Symenex.IQ.Build
             if (keyword != null)
             {
                 found = Find(numberingElementsByPattern, keyword + " " + pattern) ?? Find(numberingElementsByRawPatternNoPunctuation, keyword + " " + raw);
+                if (found == null && NumberingEngine.IsHeadingKeyWord(keyword))
+                {
+                    return null;
+                }
             }
             if (found == null && !parts[0].Dotted)
             {
@@ -238,13 +243,16 @@ namespace Symenex.IQ.Build
 
         /// <summary>
         /// Drops the references whose number is the label or the full path of one of the
-        /// elements, written in any of the ways keys use.
+        /// elements, written in any of the ways keys use; with a keyword that names a part of the
+        /// document, that of a heading with it.
         /// </summary>
         public static void RemoveReferencesThatExists(Dictionary<GroupWordsIQ, GroupWordsIQ> references, List<NumberingElement> allNumberingElements)
         {
             var labels = new HashSet<string>();
             foreach (NumberingElement element in allNumberingElements)
             {
+                string prefix = element.Keyword == null ? string.Empty : element.Keyword + " ";
+                labels.Add(prefix + NumberingElement.Render(element.Parts).ToLowerInvariant());
                 labels.Add(NumberingElement.Render(element.Parts).ToLowerInvariant());
                 labels.Add(NumberingElement.Render(element.FullParts).ToLowerInvariant());
                 labels.Add(NumberingElement.RenderRaw(element.FullParts).ToLowerInvariant());
@@ -253,7 +261,8 @@ namespace Symenex.IQ.Build
             {
                 string keyword;
                 List<NumberingElement.Part> parts = GetReferenceParts(reference, out keyword);
-                if (parts != null && (labels.Contains(NumberingElement.Render(parts).ToLowerInvariant()) || labels.Contains(NumberingElement.RenderRaw(parts).ToLowerInvariant())))
+                string prefix = keyword != null && NumberingEngine.IsHeadingKeyWord(keyword) ? keyword + " " : string.Empty;
+                if (parts != null && (labels.Contains(prefix + NumberingElement.Render(parts).ToLowerInvariant()) || labels.Contains(prefix + NumberingElement.RenderRaw(parts).ToLowerInvariant())))
                 {
                     references.Remove(reference);
                 }
@@ -264,7 +273,7 @@ namespace Symenex.IQ.Build
 
         /// <summary>
         /// The parts of the reference's number and its keyword (singular, lower case; from its
-        /// first word or its ReferencePrefix, null without one).
+        /// first word, its ReferencePrefix or the word before it, null without one).
         /// </summary>
         private static List<NumberingElement.Part> GetReferenceParts(GroupWordsIQ reference, out string keyword)
         {
@@ -278,6 +287,10 @@ namespace Symenex.IQ.Build
             else if (reference.ReferencePrefix.Count > 0)
             {
                 keyword = NumberingEngine.GetKeyWord(reference.ReferencePrefix[0].Text);
+            }
+            else if (words.Count > 0 && GetKeyWordBefore(words[0]) != null)
+            {
+                keyword = NumberingEngine.GetKeyWord(GetKeyWordBefore(words[0]).Text);
             }
             return NumberingEngine.ParseReferenceNumber(string.Concat(words.TakeWhile(w => w.WordType != eWordType.Space).Select(w => w.Text)));
         }
