@@ -80,8 +80,8 @@ namespace Symenex.IQ.Build
         /// <summary>
         /// The reference right after the given words (a reference phrase such as "Clause" or
         /// "as set out in"): the spaces after them and a number ("Clause" gives " 5.2"), or a
-        /// keyword and a number; null if none follows. The keyword found becomes its
-        /// ReferencePrefix.
+        /// keyword and a number; null if none follows or the number is the paragraph's own label.
+        /// The keyword found becomes its ReferencePrefix.
         /// </summary>
         public static GroupWordsIQ GetFollowingReference(GroupWordsIQ groupWordsIQ, Dispatcher dispatcher)
         {
@@ -93,7 +93,8 @@ namespace Symenex.IQ.Build
             WordIQ start = SkipSpaces(first);
             WordIQ keyword = start != null && start.WordType == eWordType.Word && NumberingEngine.GetKeyWord(start.Text) != null ? start : null;
             List<WordIQ> number = ReadNumberWords(keyword != null ? SkipSpaces(keyword.NextParagraphWord) : start);
-            if (number.Count == 0 || (first == start && keyword == null))
+            NumberingElement label = number.Count == 0 ? null : first.Paragraph.Document.NumberingEngine.GetNumberingElement(first.Paragraph);
+            if (number.Count == 0 || (first == start && keyword == null) || (label != null && label.Words.Contains(number[0])))
             {
                 return null;
             }
@@ -200,9 +201,10 @@ namespace Symenex.IQ.Build
         }
 
         /// <summary>
-        /// Narrows the elements by the part the reference says they lie in ("paragraph 3 of
-        /// Schedule 2", "clause 4 of this Part"): keeps those under a heading with that keyword
-        /// (and number). Without such words the elements stay as they are; null stays null.
+        /// Narrows the elements by the part the reference (or the list it starts) says they lie in
+        /// ("paragraph 3 of Schedule 2", "clauses 4 and 5 of this Part"): keeps those under a heading with that keyword
+        /// (and number), none when it lies in another text ("section 5 of the Companies Act").
+        /// Without such words the elements stay as they are; null stays null.
         /// </summary>
         public static List<NumberingElement> FilterByLocatorTrigger(List<NumberingElement> numberingElements, GroupWordsIQ reference, NumberingEngine numberingEngine)
         {
@@ -210,21 +212,26 @@ namespace Symenex.IQ.Build
             {
                 return numberingElements;
             }
-            WordIQ word = SkipSpaces(reference.LastWord.NextParagraphWord);
+            WordIQ last = reference.LastWord;
+            for (List<WordIQ> next = ReadListedNumber(last); next.Count > 0; next = ReadListedNumber(last))
+            {
+                last = next[next.Count - 1];
+            }
+            WordIQ word = SkipSpaces(last.NextParagraphWord);
             if (word == null || !LocatorWords.Contains(word.Text))
             {
                 return numberingElements;
             }
             word = SkipSpaces(word.NextParagraphWord);
-            bool self = word != null && (string.Equals(word.Text, "this", StringComparison.OrdinalIgnoreCase) || string.Equals(word.Text, "the", StringComparison.OrdinalIgnoreCase));
-            if (self)
+            bool self = word != null && string.Equals(word.Text, "this", StringComparison.OrdinalIgnoreCase);
+            if (self || (word != null && string.Equals(word.Text, "the", StringComparison.OrdinalIgnoreCase)))
             {
                 word = SkipSpaces(word.NextParagraphWord);
             }
             string keyword = word != null && word.WordType == eWordType.Word ? NumberingEngine.GetKeyWord(word.Text) : null;
             if (keyword == null)
             {
-                return numberingElements;
+                return self || !NamesAnotherText(word) ? numberingElements : new List<NumberingElement>();
             }
             List<WordIQ> number = ReadNumberWords(SkipSpaces(word.NextParagraphWord));
             List<NumberingElement.Part> parts = number.Count > 0 ? NumberingEngine.ParseReferenceNumber(string.Concat(number.Select(w => w.Text))) : null;
@@ -399,6 +406,25 @@ namespace Symenex.IQ.Build
                 word = word.NextParagraphWord;
             }
             return connector ? ReadNumberWords(word) : new List<WordIQ>();
+        }
+
+        /// <summary>
+        /// The capitalised name starting at word names another text: two words or more ("Companies
+        /// Act 2006", "Shareholders' Agreement") or a word such as "Act" or "Regulations".
+        /// </summary>
+        private static bool NamesAnotherText(WordIQ word)
+        {
+            int count = 0;
+            bool trigger = false;
+            for (; word != null && (word.WordType == eWordType.Space || word.Text == "'" || word.Text == "\u2019" || word.Capitalized || word.CapitalizedMixed || word.Uppercase); word = word.NextParagraphWord)
+            {
+                if (word.WordType == eWordType.Word)
+                {
+                    count++;
+                    trigger |= DataObjectIQ.UsedNotDefinedSingleInstanceExceptionTriggers.ContainsKey(word.Text);
+                }
+            }
+            return count > 1 || trigger;
         }
 
         /// <summary>The element or its nearest parent that is a heading with keyword (and value); null if none.</summary>
