@@ -138,21 +138,12 @@ namespace Symenex.Example
         /// </summary>
         public bool Execute(DataResult dataResult, string menuLabel, string itemText)
         {
-            foreach (var parent in dataResult.Results.Keys.ToList())
-            {
-                if (Invoke(dataResult, 0, parent, menuLabel, itemText))
-                {
-                    return true;
-                }
-                foreach (var child in parent.Children.Keys.ToList())
-                {
-                    if (Invoke(dataResult, 1, child, menuLabel, itemText))
-                    {
-                        return true;
-                    }
-                }
-            }
-            return false;
+            return Execute(dataResult, 0, dataResult.Results.Keys.ToList(), menuLabel, itemText);
+        }
+
+        private static bool Execute(DataResult dataResult, int level, List<GroupWordsIQ> items, string menuLabel, string itemText)
+        {
+            return items.Any(item => Invoke(dataResult, level, item, menuLabel, itemText) || Execute(dataResult, level + 1, item.Children.Keys.ToList(), menuLabel, itemText));
         }
 
         private static bool Invoke(DataResult dataResult, int level, GroupWordsIQ item, string menuLabel, string itemText)
@@ -182,14 +173,7 @@ namespace Symenex.Example
         {
             output.WriteLine("== " + dataResult.Header);
             var labels = new SortedSet<string>();
-            foreach (var parent in dataResult.Results.Keys.ToList())
-            {
-                output.WriteLine(Describe(parent));
-                foreach (var child in parent.Children.Keys.ToList())
-                {
-                    output.WriteLine("    " + Describe(child));
-                }
-            }
+            Print(dataResult.Results.Keys.ToList(), string.Empty, output);
             if (dataResult.DataDelegates != null)
             {
                 foreach (var level in dataResult.DataDelegates.Where(level => level.Key < 100))
@@ -198,6 +182,15 @@ namespace Symenex.Example
                 }
             }
             output.WriteLine("menu: " + string.Join(" | ", labels));
+        }
+
+        private static void Print(List<GroupWordsIQ> items, string indent, System.IO.TextWriter output)
+        {
+            foreach (var item in items)
+            {
+                output.WriteLine(indent + Describe(item));
+                Print(item.Children.Keys.ToList(), indent + "    ", output);
+            }
         }
 
         private static string Describe(GroupWordsIQ item)

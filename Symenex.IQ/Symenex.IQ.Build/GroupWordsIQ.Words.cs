@@ -96,16 +96,26 @@ namespace Symenex.IQ.Build
         }
 
         /// <summary>
-        /// The words' text joined as it stands in the document.
+        /// The words' text joined as it stands in the document: the spaces between two words that
+        /// follow each other (a group may hold the words without them) are kept.
         /// </summary>
         public string TextFromWords
         {
             get
             {
                 var text = new StringBuilder();
+                WordIQ previous = null;
                 foreach (WordIQ word in _words)
                 {
+                    if (previous != null && previous.NextWord != word && WordIQ.ContinuousWords(previous, word, false))
+                    {
+                        for (WordIQ space = previous.NextWord; space != word; space = space.NextWord)
+                        {
+                            text.Append(space.Text);
+                        }
+                    }
                     text.Append(word.Text);
+                    previous = word;
                 }
                 return text.ToString();
             }

@@ -118,14 +118,14 @@ namespace Symenex.IQ.Build
         }
 
         /// <summary>
-        /// The text shown: the text given, else the text of the words (translated through
+        /// The text shown: the text given (unless empty), else the text of the words (translated through
         /// CharacterTranslation when one is set); cut to MaxLengthText when that is set.
         /// </summary>
         public string Text
         {
             get
             {
-                string text = _text ?? TranslatedTextFromWords();
+                string text = string.IsNullOrEmpty(_text) ? TranslatedTextFromWords() : _text;
                 if (MaxLengthText > 0 && text.Length > MaxLengthText)
                 {
                     text = text.Substring(0, MaxLengthText) + "...";
@@ -136,11 +136,12 @@ namespace Symenex.IQ.Build
         }
 
         /// <summary>
-        /// The full text: the full text given, else the text of the words as for Text, not cut.
+        /// The full text: the full text given (unless empty), else the text of the words as for
+        /// Text, not cut.
         /// </summary>
         public string TextAll
         {
-            get { return _textAll ?? TranslatedTextFromWords(); }
+            get { return string.IsNullOrEmpty(_textAll) ? TranslatedTextFromWords() : _textAll; }
             set { _textAll = value; }
         }
 
