@@ -1,10 +1,8 @@
 namespace Symenex.Filters
 {
     using IQ.Build;
-    using Symenex.IQ.Build.BuildIQ;
     using IQ.Extensions.IgnoredItem;
     using Filters.IgnoredTerms;
-    using IQ.Build.Extensions;
     using Properties;
     using System;
     using System.Collections;
