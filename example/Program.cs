@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Threading;
 using Symenex.Filters;
+using Symenex.Filters.IgnoredTerms;
 using Symenex.Filters.SettingsAssistant;
 using Symenex.Helpers.Events;
 using Symenex.Helpers.Events.Arguments;
@@ -65,6 +66,7 @@ namespace Symenex.Example
     {
         private static readonly Assembly FiltersAssembly = typeof(Common).Assembly;
         private readonly Dispatcher _dispatcher = Dispatcher.CurrentDispatcher;
+        private readonly HashSet<string> _preProcessorsRun = new HashSet<string>();
 
         public Host(string path)
         {
@@ -101,9 +103,20 @@ namespace Symenex.Example
             return null;
         }
 
+        /// <summary>
+        /// Runs a filter after its preprocessors. A view of ignored items that is a filter of its
+        /// own (namespace IgnoredTerms.FILTER_ID) reads the lists that its filter makes: the
+        /// add-in shows it under that filter, so that filter runs first.
+        /// </summary>
         public DataResult Run(IFilter filter)
         {
-            RunPreProcessors(filter.PreProcessors, new HashSet<string>());
+            Type type = filter.GetType();
+            IFilter owner = type.BaseType == typeof(object) && type.Namespace.StartsWith(typeof(IgnoredTermList).Namespace + ".") ? CreateFilter(type.Namespace.Split('.').Last()) : null;
+            if (owner != null)
+            {
+                Run(owner);
+            }
+            RunPreProcessors(filter.PreProcessors, _preProcessorsRun);
             DataResult dataResult = filter.CreateDataResult(filter.Id, _dispatcher);
             filter.Process(dataResult, DocumentIQ, DataObjectIQ, _dispatcher);
             return dataResult;
@@ -134,7 +147,8 @@ namespace Symenex.Example
         }
 
         /// <summary>
-        /// Runs the menu command labelled menuLabel on the first item whose text is itemText.
+        /// Runs the menu command labelled menuLabel on the first item whose text, or whose line as
+        /// printed (to tell a child from its parent), is itemText.
         /// </summary>
         public bool Execute(DataResult dataResult, string menuLabel, string itemText)
         {
@@ -149,7 +163,7 @@ namespace Symenex.Example
         private static bool Invoke(DataResult dataResult, int level, GroupWordsIQ item, string menuLabel, string itemText)
         {
             Dictionary<string, object[]> commands;
-            if (item.Text != itemText || dataResult.DataDelegates == null || !dataResult.DataDelegates.TryGetValue(level, out commands) || !commands.ContainsKey(menuLabel))
+            if ((item.Text != itemText && Describe(item) != itemText) || dataResult.DataDelegates == null || !dataResult.DataDelegates.TryGetValue(level, out commands) || !commands.ContainsKey(menuLabel))
             {
                 return false;
             }

@@ -372,6 +372,20 @@ namespace Symenex.IQ.Build
             return true;
         }
 
+        /// <summary>
+        /// Equal groups (as Equals: same texts given and same words), so that an item shown in a
+        /// view matches the copy of it that an ignored or reviewed entry keeps.
+        /// </summary>
+        public static bool operator ==(GroupWordsIQ first, GroupWordsIQ second)
+        {
+            return ReferenceEquals(first, second) || (!ReferenceEquals(first, null) && first.Equals(second));
+        }
+
+        public static bool operator !=(GroupWordsIQ first, GroupWordsIQ second)
+        {
+            return !(first == second);
+        }
+
         public override int GetHashCode()
         {
             if (!HashCodeIsValid)
