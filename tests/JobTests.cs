@@ -84,8 +84,9 @@ namespace Symenex.Tests
         [Fact]
         public void J10_InconsistentPhrases()
         {
-            var check = new Check(Docx("The Seller shall deliver the Goods to the Buyer at the agreed place of delivery on time.", "The Seller will deliver the Goods to the Buyer at the agreed location of delivery."), "InconsistentPhrases");
-            Assert.Equal(new string[0], check.Tree);
+            const string phrase = "deliver the Goods to the Buyer at the agreed", first = "The Seller shall " + phrase + " place of delivery on time.", second = "The Seller will " + phrase;
+            var check = new Check(Docx(first, second + " location of delivery."), "InconsistentPhrases");
+            Assert.Equal(new[] { phrase, phrase + "/" + phrase, phrase + "/" + phrase + "/" + first, phrase + "/" + second, phrase + "/" + second + "/" + second + " location of delivery." }, check.Tree);
         }
 
         [Fact]
@@ -134,7 +135,7 @@ namespace Symenex.Tests
         [Fact]
         public void J16_ReferencesMappedMultipleHits()
         {
-            var check = new Check(Docx("1. Sale", "1.1 The Seller sells.", "Schedule", "1.1 The goods.", "2. Payment", "2.1 The Buyer pays as set out in clause 1.1."), "ReferencesMappedMultipleHits");
+            var check = new Check(Docx("1. Sale", "1.1 The Seller sells.", "Schedule 1", "1.1 The goods.", "2. Payment", "2.1 The Buyer pays as set out in 1.1."), "ReferencesMappedMultipleHits");
             Assert.Contains("1.1", check.Tree.Single());
         }
 
@@ -163,7 +164,7 @@ namespace Symenex.Tests
         public void J20_ProperNouns()
         {
             var check = new Check(Docx("The goods are sold by ABC Limited in London."), "ProperNouns");
-            Assert.Equal(new[] { "Companies", "Companies/ABC Limited", "Companies/ABC Limited/ABC Limited", "Places", "Places/London", "Places/London/London" }, check.Tree);
+            Assert.Equal(new[] { "Companies and Organizations", "Companies and Organizations/ABC Limited", "Companies and Organizations/ABC Limited/ABC Limited", "Locations", "Locations/London", "Locations/London/London" }, check.Tree);
         }
     
         private const string UsedNotDefined = "TermsUsedNotDefined";
