@@ -28,7 +28,7 @@ namespace Symenex.Tests
         [Fact]
         public void J02_TermsUsedNotDefined()
         {
-            var check = new Check(Docx(Seller, "The Seller sells to the Purchaser."), "TermsUsedNotDefined");
+            var check = new Check(Docx(Seller, "The Seller sells to the Purchaser, a client of XYZ Limited in London, on Monday."), "TermsUsedNotDefined");
             Assert.Equal(new[] { "Purchaser", "Purchaser/Purchaser" }, check.Tree);
         }
 
