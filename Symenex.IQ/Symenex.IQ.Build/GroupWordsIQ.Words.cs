@@ -96,16 +96,22 @@ namespace Symenex.IQ.Build
         }
 
         /// <summary>
-        /// The words' text joined as it stands in the document.
+        /// The words' text joined as it stands in the document: where the group leaves out the
+        /// blanks between two of its words, those blanks are put back (a space when other words
+        /// stand between them).
         /// </summary>
         public string TextFromWords
         {
             get
             {
                 var text = new StringBuilder();
-                foreach (WordIQ word in _words)
+                for (int i = 0; i < _words.Count; i++)
                 {
-                    text.Append(word.Text);
+                    if (i > 0 && _words[i - 1].NextWord != _words[i])
+                    {
+                        text.Append(GetGap(_words[i - 1], _words[i]));
+                    }
+                    text.Append(_words[i].Text);
                 }
                 return text.ToString();
             }
@@ -294,6 +300,20 @@ namespace Symenex.IQ.Build
                 translated.Append(row != null ? (row.Length > 0 ? row[0] : string.Empty) : (replacement != null ? replacement.ToString() : character.ToString()));
             }
             return translated.ToString();
+        }
+
+        private static string GetGap(WordIQ word, WordIQ nextWord)
+        {
+            var gap = new StringBuilder();
+            for (WordIQ between = word.NextWord; between != nextWord; between = between.NextWord)
+            {
+                if (between == null || between.Order > nextWord.Order || !string.IsNullOrWhiteSpace(between.Text))
+                {
+                    return " ";
+                }
+                gap.Append(between.Text);
+            }
+            return gap.ToString();
         }
 
         private static bool IsPunctuation(WordIQ word)

@@ -57,13 +57,14 @@ namespace Symenex.IQ.Build
         }
 
         /// <summary>
-        /// A group shown by its text (a caption, a term); textAll is its full text.
+        /// A group shown by its text (a caption, a term); textAll is its full text. An empty text
+        /// counts as none: the text is then read from the words added later.
         /// </summary>
         public GroupWordsIQ(string text, string textAll, Dispatcher dispatcher)
             : this(dispatcher)
         {
-            _text = text;
-            _textAll = textAll;
+            Text = text;
+            TextAll = textAll;
         }
 
         /// <summary>
@@ -118,7 +119,7 @@ namespace Symenex.IQ.Build
         }
 
         /// <summary>
-        /// The text shown: the text given, else the text of the words (translated through
+        /// The text shown: the text given (not empty), else the text of the words (translated through
         /// CharacterTranslation when one is set); cut to MaxLengthText when that is set.
         /// </summary>
         public string Text
@@ -132,7 +133,7 @@ namespace Symenex.IQ.Build
                 }
                 return text;
             }
-            set { _text = value; }
+            set { _text = string.IsNullOrEmpty(value) ? null : value; }
         }
 
         /// <summary>
@@ -141,7 +142,7 @@ namespace Symenex.IQ.Build
         public string TextAll
         {
             get { return _textAll ?? TranslatedTextFromWords(); }
-            set { _textAll = value; }
+            set { _textAll = string.IsNullOrEmpty(value) ? null : value; }
         }
 
         public TextExtendedIQ TextExtended { get; set; }
