@@ -97,8 +97,8 @@ namespace Symenex.IQ.Build
 
         /// <summary>
         /// The words' text joined as it stands in the document: where the group leaves out the
-        /// blanks between two of its words, those blanks are put back (a space when other words
-        /// stand between them).
+        /// blanks (spaces, tabs) between two of its words, they are put back (a term collected
+        /// without its spaces reads as in the document).
         /// </summary>
         public string TextFromWords
         {
@@ -309,7 +309,7 @@ namespace Symenex.IQ.Build
             {
                 if (between == null || between.Order > nextWord.Order || !string.IsNullOrWhiteSpace(between.Text))
                 {
-                    return " ";
+                    return string.Empty;
                 }
                 gap.Append(between.Text);
             }

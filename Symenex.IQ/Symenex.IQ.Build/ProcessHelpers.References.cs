@@ -80,8 +80,8 @@ namespace Symenex.IQ.Build
         /// <summary>
         /// The reference right after the given words (a reference phrase such as "Clause" or
         /// "as set out in"): the spaces after them and a number ("Clause" gives " 5.2"), or a
-        /// keyword and a number; null if none follows. The keyword found becomes its
-        /// ReferencePrefix.
+        /// keyword and a number; null if none follows or the number is the paragraph's own label.
+        /// The keyword found becomes its ReferencePrefix.
         /// </summary>
         public static GroupWordsIQ GetFollowingReference(GroupWordsIQ groupWordsIQ, Dispatcher dispatcher)
         {
@@ -93,7 +93,8 @@ namespace Symenex.IQ.Build
             WordIQ start = SkipSpaces(first);
             WordIQ keyword = start != null && start.WordType == eWordType.Word && NumberingEngine.GetKeyWord(start.Text) != null ? start : null;
             List<WordIQ> number = ReadNumberWords(keyword != null ? SkipSpaces(keyword.NextParagraphWord) : start);
-            if (number.Count == 0 || (first == start && keyword == null))
+            NumberingElement label = number.Count == 0 ? null : first.Paragraph.Document.NumberingEngine.GetNumberingElement(first.Paragraph);
+            if (number.Count == 0 || (first == start && keyword == null) || (label != null && label.Words.Contains(number[0])))
             {
                 return null;
             }
@@ -107,8 +108,9 @@ namespace Symenex.IQ.Build
         }
 
         /// <summary>
-        /// The numbering elements the reference points to; null if none. A keyword that names
-        /// headings ("Schedule 2", "Article 5") matches those first. A number in brackets
+        /// The numbering elements the reference points to; null if none. A keyword matches the
+        /// headings with it ("Schedule 2", "Article 5") first; one that names a part of the
+        /// document ("Schedule") matches nothing else. A number in brackets
         /// ("paragraph (b)") is first looked up under the clause the reference stands in and its
         /// parents ("5.2(b)", then "5(b)"), then as a full path.
         /// </summary>
@@ -132,6 +134,10 @@ namespace Symenex.IQ.Build
             if (keyword != null)
             {
                 found = Find(numberingElementsByPattern, keyword + " " + pattern) ?? Find(numberingElementsByRawPatternNoPunctuation, keyword + " " + raw);
+                if (found == null && NumberingEngine.IsHeadingKeyWord(keyword))
+                {
+                    return null;
+                }
             }
             if (found == null && !parts[0].Dotted)
             {
@@ -195,9 +201,10 @@ namespace Symenex.IQ.Build
         }
 
         /// <summary>
-        /// Narrows the elements by the part the reference says they lie in ("paragraph 3 of
-        /// Schedule 2", "clause 4 of this Part"): keeps those under a heading with that keyword
-        /// (and number). Without such words the elements stay as they are; null stays null.
+        /// Narrows the elements by the part the reference (or the list it starts) says they lie in
+        /// ("paragraph 3 of Schedule 2", "clauses 4 and 5 of this Part"): keeps those under a heading with that keyword
+        /// (and number), none when it lies in another text ("section 5 of the Companies Act").
+        /// Without such words the elements stay as they are; null stays null.
         /// </summary>
         public static List<NumberingElement> FilterByLocatorTrigger(List<NumberingElement> numberingElements, GroupWordsIQ reference, NumberingEngine numberingEngine)
         {
@@ -205,21 +212,26 @@ namespace Symenex.IQ.Build
             {
                 return numberingElements;
             }
-            WordIQ word = SkipSpaces(reference.LastWord.NextParagraphWord);
+            WordIQ last = reference.LastWord;
+            for (List<WordIQ> next = ReadListedNumber(last); next.Count > 0; next = ReadListedNumber(last))
+            {
+                last = next[next.Count - 1];
+            }
+            WordIQ word = SkipSpaces(last.NextParagraphWord);
             if (word == null || !LocatorWords.Contains(word.Text))
             {
                 return numberingElements;
             }
             word = SkipSpaces(word.NextParagraphWord);
-            bool self = word != null && (string.Equals(word.Text, "this", StringComparison.OrdinalIgnoreCase) || string.Equals(word.Text, "the", StringComparison.OrdinalIgnoreCase));
-            if (self)
+            bool self = word != null && string.Equals(word.Text, "this", StringComparison.OrdinalIgnoreCase);
+            if (self || (word != null && string.Equals(word.Text, "the", StringComparison.OrdinalIgnoreCase)))
             {
                 word = SkipSpaces(word.NextParagraphWord);
             }
             string keyword = word != null && word.WordType == eWordType.Word ? NumberingEngine.GetKeyWord(word.Text) : null;
             if (keyword == null)
             {
-                return numberingElements;
+                return self || !NamesAnotherText(word) ? numberingElements : new List<NumberingElement>();
             }
             List<WordIQ> number = ReadNumberWords(SkipSpaces(word.NextParagraphWord));
             List<NumberingElement.Part> parts = number.Count > 0 ? NumberingEngine.ParseReferenceNumber(string.Concat(number.Select(w => w.Text))) : null;
@@ -238,13 +250,16 @@ namespace Symenex.IQ.Build
 
         /// <summary>
         /// Drops the references whose number is the label or the full path of one of the
-        /// elements, written in any of the ways keys use.
+        /// elements, written in any of the ways keys use; with a keyword that names a part of the
+        /// document, that of a heading with it.
         /// </summary>
         public static void RemoveReferencesThatExists(Dictionary<GroupWordsIQ, GroupWordsIQ> references, List<NumberingElement> allNumberingElements)
         {
             var labels = new HashSet<string>();
             foreach (NumberingElement element in allNumberingElements)
             {
+                string prefix = element.Keyword == null ? string.Empty : element.Keyword + " ";
+                labels.Add(prefix + NumberingElement.Render(element.Parts).ToLowerInvariant());
                 labels.Add(NumberingElement.Render(element.Parts).ToLowerInvariant());
                 labels.Add(NumberingElement.Render(element.FullParts).ToLowerInvariant());
                 labels.Add(NumberingElement.RenderRaw(element.FullParts).ToLowerInvariant());
@@ -253,7 +268,8 @@ namespace Symenex.IQ.Build
             {
                 string keyword;
                 List<NumberingElement.Part> parts = GetReferenceParts(reference, out keyword);
-                if (parts != null && (labels.Contains(NumberingElement.Render(parts).ToLowerInvariant()) || labels.Contains(NumberingElement.RenderRaw(parts).ToLowerInvariant())))
+                string prefix = keyword != null && NumberingEngine.IsHeadingKeyWord(keyword) ? keyword + " " : string.Empty;
+                if (parts != null && (labels.Contains(prefix + NumberingElement.Render(parts).ToLowerInvariant()) || labels.Contains(prefix + NumberingElement.RenderRaw(parts).ToLowerInvariant())))
                 {
                     references.Remove(reference);
                 }
@@ -264,7 +280,7 @@ namespace Symenex.IQ.Build
 
         /// <summary>
         /// The parts of the reference's number and its keyword (singular, lower case; from its
-        /// first word or its ReferencePrefix, null without one).
+        /// first word, its ReferencePrefix or the word before it, null without one).
         /// </summary>
         private static List<NumberingElement.Part> GetReferenceParts(GroupWordsIQ reference, out string keyword)
         {
@@ -278,6 +294,10 @@ namespace Symenex.IQ.Build
             else if (reference.ReferencePrefix.Count > 0)
             {
                 keyword = NumberingEngine.GetKeyWord(reference.ReferencePrefix[0].Text);
+            }
+            else if (words.Count > 0 && GetKeyWordBefore(words[0]) != null)
+            {
+                keyword = NumberingEngine.GetKeyWord(GetKeyWordBefore(words[0]).Text);
             }
             return NumberingEngine.ParseReferenceNumber(string.Concat(words.TakeWhile(w => w.WordType != eWordType.Space).Select(w => w.Text)));
         }
@@ -386,6 +406,25 @@ namespace Symenex.IQ.Build
                 word = word.NextParagraphWord;
             }
             return connector ? ReadNumberWords(word) : new List<WordIQ>();
+        }
+
+        /// <summary>
+        /// The capitalised name starting at word names another text: two words or more ("Companies
+        /// Act 2006", "Shareholders' Agreement") or a word such as "Act" or "Regulations".
+        /// </summary>
+        private static bool NamesAnotherText(WordIQ word)
+        {
+            int count = 0;
+            bool trigger = false;
+            for (; word != null && (word.WordType == eWordType.Space || word.Text == "'" || word.Text == "\u2019" || word.Capitalized || word.CapitalizedMixed || word.Uppercase); word = word.NextParagraphWord)
+            {
+                if (word.WordType == eWordType.Word)
+                {
+                    count++;
+                    trigger |= DataObjectIQ.UsedNotDefinedSingleInstanceExceptionTriggers.ContainsKey(word.Text);
+                }
+            }
+            return count > 1 || trigger;
         }
 
         /// <summary>The element or its nearest parent that is a heading with keyword (and value); null if none.</summary>
