@@ -340,7 +340,7 @@ namespace Symenex.IQ.Build
             OnStateChanged(eOperation.DISPOSE);
             foreach (GroupWordsIQ child in Children.Values.ToList())
             {
-                if (child.Parent == this)
+                if (ReferenceEquals(child.Parent, this))
                 {
                     child.Dispose();
                 }
@@ -356,7 +356,7 @@ namespace Symenex.IQ.Build
             {
                 return true;
             }
-            if (other == null || _words.Count != other._words.Count
+            if (ReferenceEquals(other, null) || _words.Count != other._words.Count
                 || !string.Equals(_text, other._text, StringComparison.Ordinal)
                 || !string.Equals(_textAll, other._textAll, StringComparison.Ordinal))
             {
