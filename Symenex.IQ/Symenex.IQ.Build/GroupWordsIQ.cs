@@ -119,7 +119,7 @@ namespace Symenex.IQ.Build
         }
 
         /// <summary>
-        /// The text shown: the text given (not empty), else the text of the words (translated through
+        /// The text shown: the text given (unless empty), else the text of the words (translated through
         /// CharacterTranslation when one is set); cut to MaxLengthText when that is set.
         /// </summary>
         public string Text
@@ -137,7 +137,8 @@ namespace Symenex.IQ.Build
         }
 
         /// <summary>
-        /// The full text: the full text given, else the text of the words as for Text, not cut.
+        /// The full text: the full text given (unless empty), else the text of the words as for
+        /// Text, not cut.
         /// </summary>
         public string TextAll
         {
@@ -370,6 +371,20 @@ namespace Symenex.IQ.Build
                 }
             }
             return true;
+        }
+
+        /// <summary>
+        /// Equal groups (as Equals: same texts given and same words), so that an item shown in a
+        /// view matches the copy of it that an ignored or reviewed entry keeps.
+        /// </summary>
+        public static bool operator ==(GroupWordsIQ first, GroupWordsIQ second)
+        {
+            return ReferenceEquals(first, second) || (!ReferenceEquals(first, null) && first.Equals(second));
+        }
+
+        public static bool operator !=(GroupWordsIQ first, GroupWordsIQ second)
+        {
+            return !(first == second);
         }
 
         public override int GetHashCode()
