@@ -187,7 +187,7 @@ namespace Symenex.Example
         {
             output.WriteLine("== " + dataResult.Header);
             var labels = new SortedSet<string>();
-            Print(dataResult.Results.Keys.ToList(), string.Empty, output);
+            Print(dataResult.ResultsWatch.ToList(), string.Empty, output);
             if (dataResult.DataDelegates != null)
             {
                 foreach (var level in dataResult.DataDelegates.Where(level => level.Key < 100))
@@ -209,7 +209,7 @@ namespace Symenex.Example
 
         private static string Describe(GroupWordsIQ item)
         {
-            string position = item.FirstWord != null && item.FirstWord.Sentence != null ? " [paragraph " + item.FirstWord.Sentence.Paragraph.Position.Id + "]" : string.Empty;
+            string position = item.FirstWord != null && item.FirstWord.Sentence != null ? " [paragraph " + item.FirstWord.Sentence.Paragraph.Position.ParagraphIndex + "]" : string.Empty;
             return item.Text + position + (item.IsReviewed ? " (reviewed)" : string.Empty);
         }
 
