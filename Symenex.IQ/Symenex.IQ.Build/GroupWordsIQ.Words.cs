@@ -96,8 +96,9 @@ namespace Symenex.IQ.Build
         }
 
         /// <summary>
-        /// The words' text joined as it stands in the document: spaces between two words of the
-        /// group that the group itself skips (a term collected without its spaces) are kept.
+        /// The words' text joined as it stands in the document: where the group leaves out the
+        /// blanks (spaces, tabs) between two of its words, they are put back (a term collected
+        /// without its spaces reads as in the document).
         /// </summary>
         public string TextFromWords
         {
@@ -106,10 +107,9 @@ namespace Symenex.IQ.Build
                 var text = new StringBuilder();
                 for (int i = 0; i < _words.Count; i++)
                 {
-                    WordIQ gap = i > 0 ? _words[i - 1].NextWord : null;
-                    if (gap != null && gap != _words[i] && gap.WordType == eWordType.Space && gap.NextWord == _words[i])
+                    if (i > 0 && _words[i - 1].NextWord != _words[i])
                     {
-                        text.Append(gap.Text);
+                        text.Append(GetGap(_words[i - 1], _words[i]));
                     }
                     text.Append(_words[i].Text);
                 }
@@ -300,6 +300,20 @@ namespace Symenex.IQ.Build
                 translated.Append(row != null ? (row.Length > 0 ? row[0] : string.Empty) : (replacement != null ? replacement.ToString() : character.ToString()));
             }
             return translated.ToString();
+        }
+
+        private static string GetGap(WordIQ word, WordIQ nextWord)
+        {
+            var gap = new StringBuilder();
+            for (WordIQ between = word.NextWord; between != nextWord; between = between.NextWord)
+            {
+                if (between == null || between.Order > nextWord.Order || !string.IsNullOrWhiteSpace(between.Text))
+                {
+                    return string.Empty;
+                }
+                gap.Append(between.Text);
+            }
+            return gap.ToString();
         }
 
         private static bool IsPunctuation(WordIQ word)

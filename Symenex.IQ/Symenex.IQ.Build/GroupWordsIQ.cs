@@ -57,13 +57,14 @@ namespace Symenex.IQ.Build
         }
 
         /// <summary>
-        /// A group shown by its text (a caption, a term); textAll is its full text.
+        /// A group shown by its text (a caption, a term); textAll is its full text. An empty text
+        /// counts as none: the text is then read from the words added later.
         /// </summary>
         public GroupWordsIQ(string text, string textAll, Dispatcher dispatcher)
             : this(dispatcher)
         {
-            _text = text;
-            _textAll = textAll;
+            Text = text;
+            TextAll = textAll;
         }
 
         /// <summary>
@@ -125,14 +126,14 @@ namespace Symenex.IQ.Build
         {
             get
             {
-                string text = string.IsNullOrEmpty(_text) ? TranslatedTextFromWords() : _text;
+                string text = _text ?? TranslatedTextFromWords();
                 if (MaxLengthText > 0 && text.Length > MaxLengthText)
                 {
                     text = text.Substring(0, MaxLengthText) + "...";
                 }
                 return text;
             }
-            set { _text = value; }
+            set { _text = string.IsNullOrEmpty(value) ? null : value; }
         }
 
         /// <summary>
@@ -141,8 +142,8 @@ namespace Symenex.IQ.Build
         /// </summary>
         public string TextAll
         {
-            get { return string.IsNullOrEmpty(_textAll) ? TranslatedTextFromWords() : _textAll; }
-            set { _textAll = value; }
+            get { return _textAll ?? TranslatedTextFromWords(); }
+            set { _textAll = string.IsNullOrEmpty(value) ? null : value; }
         }
 
         public TextExtendedIQ TextExtended { get; set; }
@@ -340,7 +341,7 @@ namespace Symenex.IQ.Build
             OnStateChanged(eOperation.DISPOSE);
             foreach (GroupWordsIQ child in Children.Values.ToList())
             {
-                if (child.Parent == this)
+                if (ReferenceEquals(child.Parent, this))
                 {
                     child.Dispose();
                 }
@@ -356,7 +357,7 @@ namespace Symenex.IQ.Build
             {
                 return true;
             }
-            if (other == null || _words.Count != other._words.Count
+            if (ReferenceEquals(other, null) || _words.Count != other._words.Count
                 || !string.Equals(_text, other._text, StringComparison.Ordinal)
                 || !string.Equals(_textAll, other._textAll, StringComparison.Ordinal))
             {
