@@ -127,12 +127,12 @@ namespace Symenex.Tests
         public DataResult Result { get; private set; }
 
         /// <summary>
-        /// Each item as its path of texts ("parent", "parent/child"...), in order; white space
+        /// Each item as its path of texts ("parent", "parent/child"...), in the view's order; white space
         /// trimmed and runs of it read as one space (a paragraph's text ends in its mark).
         /// </summary>
         public List<string> Tree
         {
-            get { return Paths(Result.Results.Keys.ToList(), string.Empty).ToList(); }
+            get { return Paths(Result.ResultsWatch.ToList(), string.Empty).ToList(); }
         }
 
         private static IEnumerable<string> Paths(List<GroupWordsIQ> items, string prefix)
@@ -147,7 +147,7 @@ namespace Symenex.Tests
 
         public List<string> Parents
         {
-            get { return Result.Results.Keys.Select(Text).ToList(); }
+            get { return Result.ResultsWatch.Select(Text).ToList(); }
         }
 
         /// <summary>

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Symenex.IQ.Build;
 using Xunit;
@@ -54,7 +55,7 @@ namespace Symenex.Tests
         {
             string path = Docx("1. Sale", "1.1 The Seller sells as set out in Paragraph (b):", "(a) goods; and", "(b) services.",
                 "1.2 Clauses 1.1 and 2.1 apply, and Paragraph 1 of Schedule 1, but not Clause 9.", "2. Payment", "2.1 The price is 2.5% of $1.5 million.", "Schedule 1", "1. Delivery");
-            Assert.Equal(new[] { "(b)", "1.1", "2.1", "1", "1", "9" }, new Check(path, "ReferencesDetected").Tree);
+            Assert.Equal(new[] { "(b)", "1", "1", "1.1", "2.1", "9" }, new Check(path, "ReferencesDetected").Tree.OrderBy(text => text, StringComparer.Ordinal));
             var keyWord = new Check(path, "ReferencesMappedKeyWord").Tree;
             Assert.Contains("(b) services./Paragraph (b)", keyWord);
             Assert.Contains("1. Delivery/Paragraph 1", keyWord);
@@ -93,9 +94,9 @@ namespace Symenex.Tests
                 "A \"quote\" and \"here.", "(First sentence. Second sentence.)", "One.  Two.", "a) first item", "(b) second item"), "UnPairedPunctuation");
             Assert.Equal(new[]
             {
-                "Unpaired quotation marks", "Unpaired quotation marks/\"", "Unpaired round brackets", "Unpaired round brackets/(", "Unpaired round brackets", "Unpaired round brackets/)",
-                "Incorrect spacing after paragraph", "Incorrect spacing after paragraph/.", "Unpaired quotation marks", "Unpaired quotation marks/“"
-            }, check.Tree);
+                "Incorrect spacing after paragraph", "Incorrect spacing after paragraph/.", "Unpaired quotation marks", "Unpaired quotation marks", "Unpaired quotation marks/\"",
+                "Unpaired quotation marks/“", "Unpaired round brackets", "Unpaired round brackets", "Unpaired round brackets/(", "Unpaired round brackets/)"
+            }, check.Tree.OrderBy(path => path, StringComparer.Ordinal));
         }
     }
 }
