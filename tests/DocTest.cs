@@ -127,8 +127,8 @@ namespace Symenex.Tests
         public DataResult Result { get; private set; }
 
         /// <summary>
-        /// Each item as its path of texts ("parent", "parent/child"...), in the view's order; white space
-        /// trimmed and runs of it read as one space (a paragraph's text ends in its mark).
+        /// Each item as its path of texts ("parent", "parent/child"...), in the view's order; white
+        /// space trimmed and runs of it read as one space (a paragraph's text ends in its mark).
         /// </summary>
         public List<string> Tree
         {
