@@ -17,14 +17,14 @@ namespace Symenex.Filters
         protected override void Initialize()
         {
             // Settings Assistants...
-            Container.RegisterType<ISettingsAssistant, DefinedTermsSettingsAssistant>("DefinedTermsSettingsAssistant",
-                                                                             new ContainerControlledLifetimeManager());
+            Container.RegisterType<DefinedTermsSettingsAssistant>("DefinedTermsSettingsAssistant",
+                                                                  new ContainerControlledLifetimeManager());
+            Container.RegisterType<ISettingsAssistant, DefinedTermsSettingsAssistant>("DefinedTermsSettingsAssistant");
             // The same name as the ISettingsAssistant registration lets both interfaces resolve to
             // one container-controlled instance, so the close handler sees the assistant's own
             // state.
             Container.RegisterType<IHandle<DocumentBeforeCloseArgs>, DefinedTermsSettingsAssistant>(
-                "DefinedTermsSettingsAssistant",
-                new ContainerControlledLifetimeManager());
+                "DefinedTermsSettingsAssistant");
             // No lifetime manager is given, so each resolve builds a new provider.
             Container.RegisterType<IDefinedTermsDescriptionsProvider, DefinedTermsDescriptionsProvider>();
         }
