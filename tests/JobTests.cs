@@ -84,8 +84,10 @@ namespace Symenex.Tests
         [Fact]
         public void J10_InconsistentPhrases()
         {
-            var check = new Check(Docx("The Seller shall deliver the Goods to the Buyer at the agreed place of delivery on time.", "The Seller will deliver the Goods to the Buyer at the agreed location of delivery."), "InconsistentPhrases");
-            Assert.Equal(new string[0], check.Tree);
+            var check = new Check(Docx("The Buyer shall notify the Seller as soon as reasonably practicable.", "The Seller shall repair any defect as soon as is reasonably practicable."), "InconsistentPhrases");
+            const string phrase = "as soon as reasonably practicable";
+            Assert.Equal(new[] { phrase, phrase + "/" + phrase, phrase + "/" + phrase + "/The Buyer shall notify the Seller as soon as reasonably practicable.", phrase + "/as soon as is reasonably practicable",
+                phrase + "/as soon as is reasonably practicable/The Seller shall repair any defect as soon as is reasonably practicable." }, check.Tree);
         }
 
         [Fact]
@@ -186,6 +188,18 @@ namespace Symenex.Tests
         }
 
         [Fact]
+        public void J21_IgnoreAndRestoreChildForDocument()
+        {
+            string path = Docx("The Buyer (the purchaser pays.", "The Seller [sells.");
+            new Check(path, "UnPairedPunctuation").Do("Ignore for current document", "(");
+            Assert.Equal(new[] { "Unpaired square brackets" }, new Check(path, "UnPairedPunctuation").Parents);
+            var ignored = new Check(path, "UnPairedPunctuationIgnoredTermsForDocument");
+            Assert.Equal(new[] { "Unpaired round brackets", "Unpaired round brackets/(" }, ignored.Tree);
+            ignored.Do("Restore from Current Document", "(");
+            Assert.Equal(new[] { "Unpaired round brackets", "Unpaired square brackets" }, new Check(path, "UnPairedPunctuation").Parents);
+        }
+
+        [Fact]
         public void J22_MarkAsReviewed()
         {
             string path = Purchaser();
@@ -194,6 +208,17 @@ namespace Symenex.Tests
             Assert.Equal(new[] { false, true }, check.Result.Results.Keys.Select(parent => parent.IsReviewed));
             check.Do("Mark as not reviewed", "Purchaser");
             Assert.All(new Check(path, UsedNotDefined).Result.Results.Keys, parent => Assert.False(parent.IsReviewed));
+        }
+
+        [Fact]
+        public void J22_MarkChildAsReviewed()
+        {
+            string path = Docx("The Buyer (the purchaser pays.");
+            new Check(path, "UnPairedPunctuation").Do("Mark as reviewed", "(");
+            var check = new Check(path, "UnPairedPunctuation");
+            Assert.True(check.Result.Results.Keys.Single().Children.Keys.Single().IsReviewed);
+            check.Do("Mark as not reviewed", "(");
+            Assert.False(new Check(path, "UnPairedPunctuation").Result.Results.Keys.Single().Children.Keys.Single().IsReviewed);
         }
 
         [Fact]
