@@ -28,7 +28,7 @@ namespace Symenex.Tests
         [Fact]
         public void J02_TermsUsedNotDefined()
         {
-            var check = new Check(Docx(Seller, "The Seller sells to the Purchaser."), "TermsUsedNotDefined");
+            var check = new Check(Docx(Seller, "The Seller sells to the Purchaser, a client of XYZ Limited in London, on Monday."), "TermsUsedNotDefined");
             Assert.Equal(new[] { "Purchaser", "Purchaser/Purchaser" }, check.Tree);
         }
 
@@ -84,6 +84,14 @@ namespace Symenex.Tests
         [Fact]
         public void J10_InconsistentPhrases()
         {
+            const string phrase = "deliver the Goods to the Buyer at the agreed", first = "The Seller shall " + phrase + " place of delivery on time.", second = "The Seller will " + phrase;
+            var check = new Check(Docx(first, second + " location of delivery."), "InconsistentPhrases");
+            Assert.Equal(new[] { phrase, phrase + "/" + phrase, phrase + "/" + phrase + "/" + first, phrase + "/" + second, phrase + "/" + second + "/" + second + " location of delivery." }, check.Tree);
+        }
+
+        [Fact]
+        public void J10_InconsistentPhrases_StandardPhrase()
+        {
             var check = new Check(Docx("The Buyer shall notify the Seller as soon as reasonably practicable.", "The Seller shall repair any defect as soon as is reasonably practicable."), "InconsistentPhrases");
             const string phrase = "as soon as reasonably practicable";
             Assert.Equal(new[] { phrase, phrase + "/" + phrase, phrase + "/" + phrase + "/The Buyer shall notify the Seller as soon as reasonably practicable.", phrase + "/as soon as is reasonably practicable",
@@ -136,7 +144,7 @@ namespace Symenex.Tests
         [Fact]
         public void J16_ReferencesMappedMultipleHits()
         {
-            var check = new Check(Docx("1. Sale", "1.1 The Seller sells.", "Schedule", "1.1 The goods.", "2. Payment", "2.1 The Buyer pays as set out in clause 1.1."), "ReferencesMappedMultipleHits");
+            var check = new Check(Docx("1. Sale", "1.1 The Seller sells.", "Schedule 1", "1.1 The goods.", "2. Payment", "2.1 The Buyer pays as set out in 1.1."), "ReferencesMappedMultipleHits");
             Assert.Contains("1.1", check.Tree.Single());
         }
 
@@ -165,7 +173,7 @@ namespace Symenex.Tests
         public void J20_ProperNouns()
         {
             var check = new Check(Docx("The goods are sold by ABC Limited in London."), "ProperNouns");
-            Assert.Equal(new[] { "Companies", "Companies/ABC Limited", "Companies/ABC Limited/ABC Limited", "Places", "Places/London", "Places/London/London" }, check.Tree);
+            Assert.Equal(new[] { "Companies and Organizations", "Companies and Organizations/ABC Limited", "Companies and Organizations/ABC Limited/ABC Limited", "Locations", "Locations/London", "Locations/London/London" }, check.Tree);
         }
     
         private const string UsedNotDefined = "TermsUsedNotDefined";
