@@ -135,8 +135,9 @@ namespace Symenex.IQ.Build.Numbering
         }
 
         /// <summary>
-        /// Writes parts the one way keys use: leading dotted numbers joined by full stops, any
-        /// other part in brackets ("2.3(a)(i)", "(a)").
+        /// Writes parts the one way keys use: leading dotted numbers (or a first part without
+        /// brackets, as "A" of "A." or "II" of "Article II") joined by full stops, any other part
+        /// in brackets ("2.3(a)(i)", "(a)").
         /// </summary>
         internal static string Render(List<Part> parts)
         {
@@ -144,7 +145,7 @@ namespace Symenex.IQ.Build.Numbering
             bool dotted = true;
             foreach (Part part in parts)
             {
-                dotted = dotted && part.Dotted;
+                dotted = dotted && (part.Dotted || (sb.Length == 0 && part.Form != "()" && part.Form != ")"));
                 if (dotted)
                 {
                     sb.Append(sb.Length > 0 ? "." : string.Empty).Append(part.Value);

@@ -35,6 +35,9 @@ namespace Symenex.IQ.Build.Numbering
             @"^(?<kw>[A-Za-z][A-Za-z\-]*)[ \u00A0]+(?<n>\d{1,3}(?:\.\d{1,3})*|[IVXLCDM]{1,6}|[ivxlcdm]{1,6}|[A-Z])(?<t>(?:\((?:" + Token + @")\))*)(?<end>\.?)(?=[ \t\u00A0\v\r:\-\u2013\u2014.]|$)",
             RegexOptions.Compiled);
 
+        /// <summary>The title after a keyword label that starts its paragraph: "Section 2.1 Purchase. The Buyer...".</summary>
+        private static readonly Regex RunInHeading = new Regex(@"^[ \u00A0]+\p{Lu}", RegexOptions.Compiled);
+
         /// <summary>A number as references write it: "5", "5.2", "5.2(a)(iv)", "(b)", "IV", "A".</summary>
         private static readonly Regex ReferenceNumber = new Regex(
             @"^(?:(?<n>\d{1,3}(?:\.\d{1,3})*)|\((?<p>" + Token + @")\)|(?<w>[IVXLCDM]{1,6}|[A-Z]))(?<t>(?:\((?:" + Token + @")\))*)$",
@@ -132,7 +135,8 @@ namespace Symenex.IQ.Build.Numbering
             length = 0;
             Match match = KeywordLabel.Match(text);
             string keyword = match.Success ? GetKeyWord(match.Groups["kw"].Value) : null;
-            if (keyword != null && (match.Groups["end"].Length > 0 || IsHeadingEnd(text, match) || match.Groups["kw"].Value.ToUpperInvariant() == match.Groups["kw"].Value))
+            if (keyword != null && (match.Groups["end"].Length > 0 || IsHeadingEnd(text, match) || match.Groups["kw"].Value.ToUpperInvariant() == match.Groups["kw"].Value
+                || RunInHeading.IsMatch(text.Substring(match.Length))))
             {
                 var parts = ParseParts(match.Groups["n"].Value, string.Empty, match.Groups["t"].Value);
                 if (parts == null)

@@ -286,7 +286,8 @@ namespace Symenex.IQ.Build.Numbering
         /// <summary>
         /// Puts the element in the hierarchy: a level that already holds elements of its kind
         /// makes it their next sibling, else it opens a level under the last element. A heading
-        /// with a keyword closes the levels without keyword first. Notes a number that is not the
+        /// with a keyword closes the levels without keyword first, that of a part ("Schedule 2")
+        /// also those of clauses ("Section 2.1"). Notes a number that is not the
         /// next one and a label written in another pattern than its siblings.
         /// </summary>
         private void Place(NumberingElement element, List<Level> stack)
@@ -297,7 +298,8 @@ namespace Symenex.IQ.Build.Numbering
             bool problem = false;
             if (index < 0 && element.Keyword != null)
             {
-                while (stack.Count > 0 && stack[stack.Count - 1].Last.Keyword == null)
+                bool part = IsHeadingKeyWord(element.Keyword);
+                while (stack.Count > 0 && (stack[stack.Count - 1].Last.Keyword == null || (part && !IsHeadingKeyWord(stack[stack.Count - 1].Last.Keyword))))
                 {
                     stack.RemoveAt(stack.Count - 1);
                 }
@@ -398,14 +400,14 @@ namespace Symenex.IQ.Build.Numbering
 
         /// <summary>
         /// The full path: the label's own parts when they already start with the parent's, when
-        /// the parent is a heading with a keyword or when the label is a dotted number; else the
-        /// parent's full path followed by the label's parts.
+        /// the parent is the heading of a part ("Schedule 2") or when the label is a dotted number;
+        /// else the parent's full path followed by the label's parts ("2.1(a)" under "Section 2.1").
         /// </summary>
         private static void SetFullPath(NumberingElement element)
         {
             NumberingElement parent = element.Parent;
             element.FullParts = new List<NumberingElement.Part>();
-            if (parent != null && parent.Keyword == null && element.Keyword == null && !element.Parts[0].Dotted
+            if (parent != null && (parent.Keyword == null || !IsHeadingKeyWord(parent.Keyword)) && element.Keyword == null && !element.Parts[0].Dotted
                 && !(parent.FullParts.Count < element.Parts.Count && parent.FullParts.Select((p, i) => p.SameValue(element.Parts[i])).All(b => b)))
             {
                 element.FullParts.AddRange(parent.FullParts);
