@@ -434,9 +434,11 @@ namespace Microsoft.Office.Interop.Word
                 return;
             }
             string label = current.LevelText.Val.Value;
+            // A legal level (isLgl) shows every number in its text as a decimal.
+            bool legal = current.IsLegalNumberingStyle != null && (current.IsLegalNumberingStyle.Val == null || current.IsLegalNumberingStyle.Val.Value);
             for (int i = 0; i <= ilvl; i++)
             {
-                string format = levels[i] != null && levels[i].NumberingFormat != null ? levels[i].NumberingFormat.Val.InnerText : "decimal";
+                string format = levels[i] != null && levels[i].NumberingFormat != null && !legal ? levels[i].NumberingFormat.Val.InnerText : "decimal";
                 label = label.Replace("%" + (i + 1), Format(Math.Max(counters[i], Start(instance, levels[i], i)), format));
             }
             paragraph.ListString = label;
