@@ -367,7 +367,8 @@ namespace Microsoft.Office.Interop.Word
 
         /// <summary>
         /// The numbering of the paragraph or of its style chain, and the label Word shows: levels
-        /// count per numbering instance, a level restarts when a level above it counts on.
+        /// count per abstract list (per instance for one that restarts), a level restarts when a
+        /// level above it counts on.
         /// </summary>
         private void ReadNumbering(W.Paragraph source, string styleId, Paragraph paragraph)
         {
@@ -407,7 +408,8 @@ namespace Microsoft.Office.Interop.Word
                     levels[level.LevelIndex.Value] = level;
                 }
             }
-            string key = numId.ToString();
+            // Instances of one abstract list count on together unless one restarts (startOverride).
+            string key = instance.Elements<W.LevelOverride>().Any(o => o.StartOverrideNumberingValue != null) ? "n" + numId : "a" + abstractId;
             int[] counters;
             if (!_counters.TryGetValue(key, out counters))
             {
