@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Threading;
 using Symenex.Filters;
+using Symenex.Filters.IgnoredTerms;
 using Symenex.Filters.SettingsAssistant;
 using Symenex.Helpers.Events;
 using Symenex.Helpers.Events.Arguments;
@@ -65,6 +66,7 @@ namespace Symenex.Example
     {
         private static readonly Assembly FiltersAssembly = typeof(Common).Assembly;
         private readonly Dispatcher _dispatcher = Dispatcher.CurrentDispatcher;
+        private readonly HashSet<string> _preProcessorsRun = new HashSet<string>();
 
         public Host(string path)
         {
@@ -101,9 +103,20 @@ namespace Symenex.Example
             return null;
         }
 
+        /// <summary>
+        /// Runs a filter after its preprocessors. A view of ignored items that is a filter of its
+        /// own (namespace IgnoredTerms.FILTER_ID) reads the lists that its filter makes: the
+        /// add-in shows it under that filter, so that filter runs first.
+        /// </summary>
         public DataResult Run(IFilter filter)
         {
-            RunPreProcessors(filter.PreProcessors, new HashSet<string>());
+            Type type = filter.GetType();
+            IFilter owner = type.BaseType == typeof(object) && type.Namespace.StartsWith(typeof(IgnoredTermList).Namespace + ".") ? CreateFilter(type.Namespace.Split('.').Last()) : null;
+            if (owner != null)
+            {
+                Run(owner);
+            }
+            RunPreProcessors(filter.PreProcessors, _preProcessorsRun);
             DataResult dataResult = filter.CreateDataResult(filter.Id, _dispatcher);
             filter.Process(dataResult, DocumentIQ, DataObjectIQ, _dispatcher);
             return dataResult;
@@ -134,31 +147,23 @@ namespace Symenex.Example
         }
 
         /// <summary>
-        /// Runs the menu command labelled menuLabel on the first item whose text is itemText.
+        /// Runs the menu command labelled menuLabel on the first item whose text, or whose line as
+        /// printed (to tell a child from its parent), is itemText.
         /// </summary>
         public bool Execute(DataResult dataResult, string menuLabel, string itemText)
         {
-            foreach (var parent in dataResult.Results.Keys.ToList())
-            {
-                if (Invoke(dataResult, 0, parent, menuLabel, itemText))
-                {
-                    return true;
-                }
-                foreach (var child in parent.Children.Keys.ToList())
-                {
-                    if (Invoke(dataResult, 1, child, menuLabel, itemText))
-                    {
-                        return true;
-                    }
-                }
-            }
-            return false;
+            return Execute(dataResult, 0, dataResult.Results.Keys.ToList(), menuLabel, itemText);
+        }
+
+        private static bool Execute(DataResult dataResult, int level, List<GroupWordsIQ> items, string menuLabel, string itemText)
+        {
+            return items.Any(item => Invoke(dataResult, level, item, menuLabel, itemText) || Execute(dataResult, level + 1, item.Children.Keys.ToList(), menuLabel, itemText));
         }
 
         private static bool Invoke(DataResult dataResult, int level, GroupWordsIQ item, string menuLabel, string itemText)
         {
             Dictionary<string, object[]> commands;
-            if (item.Text != itemText || dataResult.DataDelegates == null || !dataResult.DataDelegates.TryGetValue(level, out commands) || !commands.ContainsKey(menuLabel))
+            if ((item.Text != itemText && Describe(item) != itemText) || dataResult.DataDelegates == null || !dataResult.DataDelegates.TryGetValue(level, out commands) || !commands.ContainsKey(menuLabel))
             {
                 return false;
             }
@@ -182,14 +187,7 @@ namespace Symenex.Example
         {
             output.WriteLine("== " + dataResult.Header);
             var labels = new SortedSet<string>();
-            foreach (var parent in dataResult.Results.Keys.ToList())
-            {
-                output.WriteLine(Describe(parent));
-                foreach (var child in parent.Children.Keys.ToList())
-                {
-                    output.WriteLine("    " + Describe(child));
-                }
-            }
+            Print(dataResult.ResultsWatch.ToList(), string.Empty, output);
             if (dataResult.DataDelegates != null)
             {
                 foreach (var level in dataResult.DataDelegates.Where(level => level.Key < 100))
@@ -200,9 +198,18 @@ namespace Symenex.Example
             output.WriteLine("menu: " + string.Join(" | ", labels));
         }
 
+        private static void Print(List<GroupWordsIQ> items, string indent, System.IO.TextWriter output)
+        {
+            foreach (var item in items)
+            {
+                output.WriteLine(indent + Describe(item));
+                Print(item.Children.Keys.ToList(), indent + "    ", output);
+            }
+        }
+
         private static string Describe(GroupWordsIQ item)
         {
-            string position = item.FirstWord != null && item.FirstWord.Sentence != null ? " [paragraph " + item.FirstWord.Sentence.Paragraph.Position.Id + "]" : string.Empty;
+            string position = item.FirstWord != null && item.FirstWord.Sentence != null ? " [paragraph " + item.FirstWord.Sentence.Paragraph.Position.ParagraphIndex + "]" : string.Empty;
             return item.Text + position + (item.IsReviewed ? " (reviewed)" : string.Empty);
         }
 

@@ -57,13 +57,14 @@ namespace Symenex.IQ.Build
         }
 
         /// <summary>
-        /// A group shown by its text (a caption, a term); textAll is its full text.
+        /// A group shown by its text (a caption, a term); textAll is its full text. An empty text
+        /// counts as none: the text is then read from the words added later.
         /// </summary>
         public GroupWordsIQ(string text, string textAll, Dispatcher dispatcher)
             : this(dispatcher)
         {
-            _text = text;
-            _textAll = textAll;
+            Text = text;
+            TextAll = textAll;
         }
 
         /// <summary>
@@ -118,7 +119,7 @@ namespace Symenex.IQ.Build
         }
 
         /// <summary>
-        /// The text shown: the text given, else the text of the words (translated through
+        /// The text shown: the text given (unless empty), else the text of the words (translated through
         /// CharacterTranslation when one is set); cut to MaxLengthText when that is set.
         /// </summary>
         public string Text
@@ -132,16 +133,17 @@ namespace Symenex.IQ.Build
                 }
                 return text;
             }
-            set { _text = value; }
+            set { _text = string.IsNullOrEmpty(value) ? null : value; }
         }
 
         /// <summary>
-        /// The full text: the full text given, else the text of the words as for Text, not cut.
+        /// The full text: the full text given (unless empty), else the text of the words as for
+        /// Text, not cut.
         /// </summary>
         public string TextAll
         {
             get { return _textAll ?? TranslatedTextFromWords(); }
-            set { _textAll = value; }
+            set { _textAll = string.IsNullOrEmpty(value) ? null : value; }
         }
 
         public TextExtendedIQ TextExtended { get; set; }
@@ -339,7 +341,7 @@ namespace Symenex.IQ.Build
             OnStateChanged(eOperation.DISPOSE);
             foreach (GroupWordsIQ child in Children.Values.ToList())
             {
-                if (child.Parent == this)
+                if (ReferenceEquals(child.Parent, this))
                 {
                     child.Dispose();
                 }
@@ -355,7 +357,7 @@ namespace Symenex.IQ.Build
             {
                 return true;
             }
-            if (other == null || _words.Count != other._words.Count
+            if (ReferenceEquals(other, null) || _words.Count != other._words.Count
                 || !string.Equals(_text, other._text, StringComparison.Ordinal)
                 || !string.Equals(_textAll, other._textAll, StringComparison.Ordinal))
             {
@@ -369,6 +371,20 @@ namespace Symenex.IQ.Build
                 }
             }
             return true;
+        }
+
+        /// <summary>
+        /// Equal groups (as Equals: same texts given and same words), so that an item shown in a
+        /// view matches the copy of it that an ignored or reviewed entry keeps.
+        /// </summary>
+        public static bool operator ==(GroupWordsIQ first, GroupWordsIQ second)
+        {
+            return ReferenceEquals(first, second) || (!ReferenceEquals(first, null) && first.Equals(second));
+        }
+
+        public static bool operator !=(GroupWordsIQ first, GroupWordsIQ second)
+        {
+            return !(first == second);
         }
 
         public override int GetHashCode()
