@@ -17,7 +17,8 @@ namespace Symenex.IQ.Build
         /// phrase is split into words as paragraphs are, and matched word by word, so it matches
         /// whole words only. Words compare by compareType: exactly (CompareExact, and
         /// eCharacters_Including_FormattingAndSpaces), with case (CaseSensitive, MacthCase, Equal,
-        /// IdSearch), without case (Text, Normal, DefaultKeyWordsMatch, CompletePhrase; IsCapitalized
+        /// IdSearch, DefaultKeyWordsMatch: reference phrases match as ReferencesMappedKeyWord
+        /// matches them), without case (Text, Normal, CompletePhrase; IsCapitalized
         /// also wants a capitalized first word), or without case and accents
         /// (TextCaseDiacriticBasedOnDocumentProperties); but for the exact ones any run of spaces
         /// matches any other, and non-breaking spaces and hyphens match plain ones.
@@ -160,7 +161,6 @@ namespace Symenex.IQ.Build
             {
                 case eCompareType.Text:
                 case eCompareType.Normal:
-                case eCompareType.DefaultKeyWordsMatch:
                 case eCompareType.CompletePhrase:
                 case eCompareType.IsCapitalized:
                     return string.Compare(text, phraseWord, StringComparison.OrdinalIgnoreCase) == 0;
