@@ -179,8 +179,9 @@ namespace Symenex.IQ.Build.Numbering
             _listNums.Clear();
             _problems.Clear();
 
-            // Typed labels make one hierarchy, each Word list another; the last heading with a
-            // keyword ("Schedule 2") holds the outermost labels of any hierarchy that follow it.
+            // Typed labels make one hierarchy, each Word list another; the last label with a
+            // keyword ("Schedule 2", "Section 2.1") holds the outermost labels of any hierarchy
+            // that follow it.
             var stacks = new Dictionary<int, List<Level>>();
             var stack = new List<Level>();
             NumberingElement heading = null;
@@ -206,9 +207,10 @@ namespace Symenex.IQ.Build.Numbering
                     {
                         heading = element;
                     }
-                    else if (element.Parent == null)
+                    else if (element.Parent == null && heading != null)
                     {
                         element.Parent = heading;
+                        SetFullPath(element);
                     }
                     _paragraphElements[paragraph] = element;
                     Add(element, paragraph);
