@@ -295,9 +295,10 @@ namespace Symenex.IQ.Build
             {
                 keyword = NumberingEngine.GetKeyWord(reference.ReferencePrefix[0].Text);
             }
-            else if (words.Count > 0 && GetKeyWordBefore(words[0]) != null)
+            else
             {
-                keyword = NumberingEngine.GetKeyWord(GetKeyWordBefore(words[0]).Text);
+                WordIQ before = words.Count > 0 ? GetKeyWordBefore(words[0]) : null;
+                keyword = before != null ? NumberingEngine.GetKeyWord(before.Text) : null;
             }
             return NumberingEngine.ParseReferenceNumber(string.Concat(words.TakeWhile(w => w.WordType != eWordType.Space).Select(w => w.Text)));
         }
