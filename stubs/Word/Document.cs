@@ -367,7 +367,8 @@ namespace Microsoft.Office.Interop.Word
 
         /// <summary>
         /// The numbering of the paragraph or of its style chain, and the label Word shows: levels
-        /// count per numbering instance, a level restarts when a level above it counts on.
+        /// count per abstract list (per instance for one that restarts), a level restarts when a
+        /// level above it counts on.
         /// </summary>
         private void ReadNumbering(W.Paragraph source, string styleId, Paragraph paragraph)
         {
@@ -407,7 +408,8 @@ namespace Microsoft.Office.Interop.Word
                     levels[level.LevelIndex.Value] = level;
                 }
             }
-            string key = numId.ToString();
+            // Instances of one abstract list count on together unless one restarts (startOverride).
+            string key = instance.Elements<W.LevelOverride>().Any(o => o.StartOverrideNumberingValue != null) ? "n" + numId : "a" + abstractId;
             int[] counters;
             if (!_counters.TryGetValue(key, out counters))
             {
@@ -434,9 +436,11 @@ namespace Microsoft.Office.Interop.Word
                 return;
             }
             string label = current.LevelText.Val.Value;
+            // A legal level (isLgl) shows every number in its text as a decimal.
+            bool legal = current.IsLegalNumberingStyle != null && (current.IsLegalNumberingStyle.Val == null || current.IsLegalNumberingStyle.Val.Value);
             for (int i = 0; i <= ilvl; i++)
             {
-                string format = levels[i] != null && levels[i].NumberingFormat != null ? levels[i].NumberingFormat.Val.InnerText : "decimal";
+                string format = levels[i] != null && levels[i].NumberingFormat != null && !legal ? levels[i].NumberingFormat.Val.InnerText : "decimal";
                 label = label.Replace("%" + (i + 1), Format(Math.Max(counters[i], Start(instance, levels[i], i)), format));
             }
             paragraph.ListString = label;
