@@ -3,7 +3,8 @@ namespace Symenex.IQ.Build
     /// <summary>
     /// The type of a word. A word gets one of the first values; the others are names the filters
     /// use for the same types (for example ASpace, SPACE and WordTypeEmptySpace all mean Space, and
-    /// Content, Alpha and WordTypeTexto all mean Word).
+    /// Content, Alpha and WordTypeTexto all mean Word). NoContentNoNumbers is a space (counted in
+    /// the text of a run of words) and NoContent a punctuation mark (left out of it).
     /// </summary>
     public enum eWordType
     {
@@ -51,12 +52,12 @@ namespace Symenex.IQ.Build
         SPACE_MINIMUM = Space,
         WordTypeEmptySpace = Space,
         WordTypeEmptySpaceAdditional = Space,
-        NoContent = Space,
+        NoContentNoNumbers = Space,
         APunctuation = Punctuation,
         WordTypePunctuation = Punctuation,
         Parenthesis = Punctuation,
         Limiter = Punctuation,
-        NoContentNoNumbers = Punctuation,
+        NoContent = Punctuation,
         WordTypeOtherSymbol = Symbol,
         Control = LineBreak,
     }
