@@ -105,7 +105,7 @@ namespace Symenex.IQ.Build
             get
             {
                 var text = new StringBuilder();
-                for (int i = 0; i < _words.Count; i++)
+                for (int i = 0; i < ShownCount; i++)
                 {
                     if (i > 0 && _words[i - 1].NextWord != _words[i])
                     {
@@ -115,6 +115,15 @@ namespace Symenex.IQ.Build
                 }
                 return text.ToString();
             }
+        }
+
+        /// <summary>
+        /// Number of words that the texts show: all but a paragraph end that closes the group (a
+        /// group that runs to the end of its paragraph reads as the host shows it, without the mark).
+        /// </summary>
+        private int ShownCount
+        {
+            get { return _words.Count > 0 && _words[_words.Count - 1].Text == DocumentIQ.PARAGRAPH_END.ToString() ? _words.Count - 1 : _words.Count; }
         }
 
         /// <summary>
@@ -185,11 +194,11 @@ namespace Symenex.IQ.Build
         }
 
         /// <summary>
-        /// The words as WordML runs, one run per change of formatting in each word.
+        /// The words shown as WordML runs, one run per change of formatting in each word.
         /// </summary>
         public string RunsWordML
         {
-            get { return string.Concat(_words.Select(word => word.RunsWordML)); }
+            get { return string.Concat(_words.Take(ShownCount).Select(word => word.RunsWordML)); }
         }
 
         /// <summary>
