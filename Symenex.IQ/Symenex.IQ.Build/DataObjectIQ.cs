@@ -223,17 +223,37 @@ namespace Symenex.IQ.Build
         }
 
         /// <summary>
-        /// The run data Hashtable key, made (empty) on first use.
+        /// The run data Hashtable key, made (empty) on first use, as a WordsHashtable.
         /// </summary>
         public Hashtable GetRunDataHashtable(string key)
         {
             var hashtable = GetRunData(key) as Hashtable;
             if (hashtable == null)
             {
-                hashtable = new Hashtable();
+                hashtable = new WordsHashtable();
                 SetRunData(key, hashtable);
             }
             return hashtable;
+        }
+
+        /// <summary>
+        /// A run data table of words by hash code, each to the group that holds it (the instances
+        /// of the terms): a word added with its group is an instance (WordIQ.Instance) until it is
+        /// released from the results (WordIQ.RunReleaseFromResultsTermsInstance), which takes it out.
+        /// </summary>
+        private class WordsHashtable : Hashtable
+        {
+            public override void Add(object key, object value)
+            {
+                base.Add(key, value);
+                var group = value as GroupWordsIQ;
+                WordIQ word = group != null ? group.Words.FirstOrDefault(w => key.Equals(w.GetHashCode())) : null;
+                if (word != null)
+                {
+                    word.Instance = true;
+                    word.ReleasedFromResultsTermsInstance += (sender, e) => Remove(key);
+                }
+            }
         }
 
         /// <summary>

@@ -242,6 +242,11 @@ namespace Symenex.IQ.Build
             if (!instanceExisted)
             {
                 list.Add(instance, instance);
+                // A word released from the results as a term instance takes its instance with it.
+                foreach (WordIQ word in instance.Words)
+                {
+                    word.ReleasedFromResultsTermsInstance += (sender, e) => { lock (_lock) { list.Remove(instance); } };
+                }
             }
         }
 

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using System.Text.RegularExpressions;
 using Symenex.IQ.Build.Numbering;
 using Symenex.Logging;
 
@@ -217,10 +216,10 @@ namespace Symenex.IQ.Build
         }
 
         /// <summary>
-        /// Splits a text into its word strings: runs of letters and digits, runs of white space and
-        /// single other characters, so that joining them gives the text back.
+        /// Splits a text into its word strings as the document splits its paragraphs
+        /// (DocumentIQ.SplitIntoWordStrings), so that joining them gives the text back.
         /// </summary>
-        public static List<string> ParseStringIntoWordStrings(string text) => Regex.Matches(text ?? string.Empty, @"[\p{L}\p{N}]+|\s+|.", RegexOptions.Singleline).Cast<Match>().Select(m => m.Value).ToList();
+        public static List<string> ParseStringIntoWordStrings(string text) => DocumentIQ.SplitIntoWordStrings(text ?? string.Empty);
         #endregion
 
         #region Logging
