@@ -47,6 +47,5 @@ namespace Symenex.IQ.Build
         UnPairedPunctuation,
         Undefined,
         WordsAsParagraph,
-        XmlRuns,
     }
 }
