@@ -80,11 +80,12 @@ namespace Symenex.Tests
         [Fact]
         public void CustomListKeepsTheOtherEntries()
         {
-            string path = Docx("The Purchaser pays the Agent and the Lender.");
-            new Check(path, "TermsUsedNotDefined").Do("Add to Custom List", "Purchaser");
+            string path = Docx("The Purchase Agent pays the Agent and the Lender.");
+            new Check(path, "TermsUsedNotDefined").Do("Add to Custom List", "Purchase Agent");
             new Check(path, "TermsUsedNotDefined").Do("Add to Custom List", "Agent");
-            new Check(path, "IgnoredTermsForCurrentUser").Do("Remove from Custom List", "Purchaser");
-            Assert.Equal(new[] { "Lender", "Purchaser" }, new Check(path, "TermsUsedNotDefined").Parents);
+            Assert.Equal(new[] { "Lender" }, new Check(path, "TermsUsedNotDefined").Parents);
+            new Check(path, "IgnoredTermsForCurrentUser").Do("Remove from Custom List", "Purchase Agent");
+            Assert.Equal(new[] { "Lender", "Purchase Agent" }, new Check(path, "TermsUsedNotDefined").Parents);
         }
 
         [Fact]
