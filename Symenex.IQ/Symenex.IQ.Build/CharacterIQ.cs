@@ -13,18 +13,8 @@ namespace Symenex.IQ.Build
             Word = word;
             Character = character;
             CharacterType = GetCharacterType(character);
-            Position = new ParagraphIdIQ
-            {
-                Id = word.Position.Id,
-                StoryType = word.Position.StoryType,
-                ParagraphIndex = word.Position.ParagraphIndex,
-                SentenceIndex = word.Position.SentenceIndex,
-                WordIndex = word.Position.WordIndex,
-                CharacterIndex = index,
-                ParagraphPosition = word.Position.ParagraphPosition,
-                SentencePosition = word.Position.SentencePosition,
-                WordPosition = word.Position
-            };
+            Position = word.Position.CopyForPart();
+            Position.CharacterIndex = index;
         }
 
         public char Character { get; private set; }

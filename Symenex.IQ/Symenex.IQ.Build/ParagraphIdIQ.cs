@@ -94,6 +94,15 @@ namespace Symenex.IQ.Build
         public string Detail { get; set; }
 
         /// <summary>
+        /// A copy of this position, for a part inside it (a sentence, word or character) to set its
+        /// own index on.
+        /// </summary>
+        internal ParagraphIdIQ CopyForPart()
+        {
+            return (ParagraphIdIQ)MemberwiseClone();
+        }
+
+        /// <summary>
         /// A copy of this paragraph id that carries the text of group as detail.
         /// </summary>
         public ParagraphIdIQ CopyWithDetail(GroupWordsIQ group)

@@ -16,14 +16,8 @@ namespace Symenex.IQ.Build
         {
             Paragraph = paragraph;
             Words = new List<WordIQ>();
-            Position = new ParagraphIdIQ
-            {
-                Id = paragraph.Position.Id,
-                StoryType = paragraph.Position.StoryType,
-                ParagraphIndex = paragraph.Position.ParagraphIndex,
-                SentenceIndex = sentenceIndex,
-                ParagraphPosition = paragraph.Position
-            };
+            Position = paragraph.Position.CopyForPart();
+            Position.SentenceIndex = sentenceIndex;
             Position.SentencePosition = Position;
         }
 

@@ -34,16 +34,8 @@ namespace Symenex.IQ.Build
             TextNormalized = text.ToLowerInvariant();
             WordType = wordType;
             Order = order;
-            Position = new ParagraphIdIQ
-            {
-                Id = sentence.Position.Id,
-                StoryType = sentence.Position.StoryType,
-                ParagraphIndex = sentence.Position.ParagraphIndex,
-                SentenceIndex = sentence.Position.SentenceIndex,
-                WordIndex = wordIndex,
-                ParagraphPosition = sentence.Position.ParagraphPosition,
-                SentencePosition = sentence.Position
-            };
+            Position = sentence.Position.CopyForPart();
+            Position.WordIndex = wordIndex;
             Position.WordPosition = Position;
             CharactersList = new List<CharacterIQ>();
             for (int i = 0; i < text.Length; i++)
