@@ -3035,8 +3035,10 @@ namespace Symenex.Filters
         /// This static field is read once, when the class is first used. If the key is missing or
         /// holds no Hashtable, an empty exclusion list is used.
         /// </summary>
-        private static readonly Hashtable ExclusionList = DataObjectIQ.SideFilters[eSideFilterType.ProperNouns]["UsedButNotDefinedExclusions"][eSideFilterTriggersCollectionType.KeyValuePairTriggers] as Hashtable ??
-                                                          new Hashtable();
+        private static readonly Hashtable ExclusionList = DataObjectIQ.SideFilters[eSideFilterType.ProperNouns].ContainsKey("UsedButNotDefinedExclusions")
+                                                          ? (DataObjectIQ.SideFilters[eSideFilterType.ProperNouns]["UsedButNotDefinedExclusions"][eSideFilterTriggersCollectionType.KeyValuePairTriggers] as Hashtable ??
+                                                          new Hashtable())
+                                                          : new Hashtable();
 
 
         private static IEnumerable<GroupWordsIQ> SplitWordsByExclusionWords(GroupWordsIQ groupWords)
@@ -3579,7 +3581,7 @@ namespace Symenex.Filters
                 for (int i = ignoredTermList.IgnoredItems.Count - 1; i >= 0; i--)
                 {
                     var ignoredTerm = ignoredTermList.IgnoredItems[i] as IgnoredTerm;
-                    if (!String.IsNullOrEmpty(ignoredTerm.ParentTerm.Text))
+                    if (ignoredTerm.ParentTerm != null && !String.IsNullOrEmpty(ignoredTerm.ParentTerm.Text))
                     {
                         if (ignoredTerm.ParentTerm.Text == StringExtensions.GetHashCode64(cleanedParent).ToString())
                         {
