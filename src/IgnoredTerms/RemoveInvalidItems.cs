@@ -80,9 +80,9 @@ namespace Symenex.Filters.IgnoredTerms
                 else
                 {
                     List<GroupWordsIQ> parentTerm;
-                    // This branch reads ParentTerm.Text without a null check, unlike the
+                    // This branch checks ParentTerm for null before reading its text, like the
                     // positioned branch above.
-                    if (!String.IsNullOrEmpty(ignoredTerm.ParentTerm.Text))
+                    if (ignoredTerm.ParentTerm != null && !String.IsNullOrEmpty(ignoredTerm.ParentTerm.Text))
                     {
                         parentTerm = GetAllInstancesOfTerm(ignoredTerm);
                     }
