@@ -84,6 +84,7 @@ namespace Symenex.Filters.IgnoredTerms.TermsDefinedButNotCapitalized
             }
             foreach (GroupWordsIQ unwanted in pairsUnwantedToRemove)
             {
+                currectResult.RemoveGroupWordsIQFromLevel(unwanted);
                 Common.RefreshView(groupWordsIQ, false);
             }
         }
