@@ -49,7 +49,7 @@ namespace Symenex.Filters.IgnoredTerms.TermsDefinedNotUsed
         }
 
         /// <summary>
-        /// Collects every result whose TextAll matches the chosen term; the view is refreshed once
+        /// Removes every result whose TextAll matches the chosen term; the view is refreshed once
         /// per match found.
         /// </summary>
         private void RemoveAllTerms(GroupWordsIQ groupWordsIQ)
@@ -66,6 +66,7 @@ namespace Symenex.Filters.IgnoredTerms.TermsDefinedNotUsed
 
             foreach (var removed in list)
             {
+                dataResult.RemoveGroupWordsIQFromLevel(removed);
                 Common.RefreshView(groupWordsIQ, false);
             }
         }
