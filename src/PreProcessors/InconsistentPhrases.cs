@@ -427,7 +427,7 @@ namespace Symenex.Filters.PreProcessors
                                                 && ((dictionaryConsistentPhrases.ContainsKey(groupWordIQHelper) == false)
                                                     || (dictionaryConsistentPhrases[groupWordIQHelper].ContainsKey(groupWordIQPartialPhrases) == false)))
                                         {
-                                            if ((groupWordIQPartialPhrases.WeightContent * 100) / groupWordIQHelper.WeightContent > intInconsistentMatchingSensitivity)
+                                            if ((groupWordIQPartialPhrases.WeightContent * 100) / singlePhraseWordWeight > intInconsistentMatchingSensitivity)
                                             {
                                                 GroupWordsIQ groupLevelInconsistent = new GroupWordsIQ(groupWordIQPartialPhrases.TextAll, groupWordIQPartialPhrases.TextAll, dispatcher);
                                                 groupLevelInconsistent.AddWords(groupWordIQPartialPhrases.Words, eGroupWordsIQType.Inconsistent);
@@ -1302,9 +1302,9 @@ namespace Symenex.Filters.PreProcessors
 
                 float singleGroupWordIQToProcessWeightContent = groupWordIQToProcess.WeightContent;
 
-                if (!hashtableProcessed.ContainsKey(groupWordIQToProcess))
+                if (hashtableProcessed[groupWordIQToProcess] == null)
                 {
-                    hashtableProcessed.Add(groupWordIQToProcess, groupWordIQToProcess);
+                    hashtableProcessed[groupWordIQToProcess] = groupWordIQToProcess;
 
                     string preffixChar = String.Empty.PadRight(intIntoDeep * 4); // Decorative log preffix
 
@@ -1378,9 +1378,9 @@ namespace Symenex.Filters.PreProcessors
                                 boolAvailableListFamilyGroup = true;
                                 listFamilyGroup.Add(groupWordIQBase);
                                 // Marking the group as processed here stops it from joining
-                                // another family later. The recursive GetCoreFamilies call also
-                                // relies on this mark to end, because a group is only expanded
-                                // once.
+                                // another family later. The null value tells the recursive
+                                // GetCoreFamilies call the group is not yet expanded, and it is
+                                // expanded only once.
                                 hashtableProcessed.Add(groupWordIQBase, null);
                             }
                             else
