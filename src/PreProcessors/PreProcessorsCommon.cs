@@ -578,12 +578,12 @@ namespace Symenex.Filters.PreProcessors {
 						// gathers cell paragraphs by column.
 						paragraphIqPrior = paragraphIqTop;
 						intSkipParagraphs = 0;
-						while (paragraphIqPrior != null &&
-							(paragraphIqPrior.InsideTable || (intSkipParagraphs < intTableBreakParagraphsCount && boolTitleEnabled))) {
+						while (possibleNestedTableParagraphs.Count > 0 || (paragraphIqPrior != null &&
+							(paragraphIqPrior.InsideTable || (intSkipParagraphs < intTableBreakParagraphsCount && boolTitleEnabled)))) {
 							if (ProcessHelpers.Abort) {
 								return;
 							}
-							if (!paragraphIqPrior.InsideTable) {
+							if (paragraphIqPrior == null || !paragraphIqPrior.InsideTable) {
 								intSkipParagraphs++;
 								// The first non-table paragraph after table content closes the
 								// current table block. Its gathered columns are judged and flushed
@@ -596,13 +596,14 @@ namespace Symenex.Filters.PreProcessors {
 										if (possibleNestedTableParagraphs.Keys.Count != descriptionIQ.TableColumnsWidth) {
 											boolSkipTable = true;
 										}
-										// InTableColumnInfo indexes the sorted column numbers. It
-										// must be below the number of gathered columns or
-										// ToArray() will throw.
-										int intKey =
-											possibleNestedTableParagraphs.Keys.OrderBy(kvp => kvp).ToArray()[
-												descriptionIQ.InTableColumnInfo];
-										if (boolSkipTableWithNotCapitalizedDefinitions) {
+										// InTableColumnInfo indexes the sorted column numbers. A
+										// block with fewer gathered columns is skipped.
+										int[] intKeysSorted = possibleNestedTableParagraphs.Keys.OrderBy(kvp => kvp).ToArray();
+										if (descriptionIQ.InTableColumnInfo >= intKeysSorted.Length) {
+											boolSkipTable = true;
+										}
+										int intKey = boolSkipTable ? -1 : intKeysSorted[descriptionIQ.InTableColumnInfo];
+										if (boolSkipTableWithNotCapitalizedDefinitions && !boolSkipTable) {
 											List<ParagraphIQ> paragraphIQsInSelectedColumn = possibleNestedTableParagraphs[intKey];
 
 											bool anyParagraphWithNoApplicableCase = paragraphIQsInSelectedColumn.Any(x =>
@@ -683,7 +684,7 @@ namespace Symenex.Filters.PreProcessors {
 								}
 								paragraphIqPreviousMain = paragraphIqPrior;
 							}
-							paragraphIqPrior = paragraphIqPrior.NextParagraph;
+							paragraphIqPrior = paragraphIqPrior != null ? paragraphIqPrior.NextParagraph : null;
 						}
 						// Marks how far this table walk got, so the outer loop skips those
 						// paragraphs.
