@@ -604,8 +604,8 @@ namespace Symenex.Filters.PreProcessors
         /// </returns>
         private bool AreAllWordsIsInstance(List<WordIQ> words, Hashtable hashtableInstances)
         {
-            // On an empty instance table this returns false even though no word is an instance,
-            // which keeps the caller from creating a group for the candidate.
+            // On an empty instance table no word is an instance, so this returns false and the
+            // caller may create a group for the candidate.
             if (hashtableInstances.Count == 0)
             {
                 return false;
@@ -613,7 +613,7 @@ namespace Symenex.Filters.PreProcessors
 
             foreach (WordIQ word in words)
             {
-                if (hashtableInstances.ContainsKey(word.GetHashCode()))
+                if (!hashtableInstances.ContainsKey(word.GetHashCode()))
                 {
                     return false;
                 }
