@@ -206,7 +206,7 @@ namespace Symenex.Filters.PreProcessors
                         (WordIQ.NextWordInSentenceASpace(rootFunction, nextLevel, wordTmp, filter, "GetPossibleCandidates") &&
                         WordIQ.NextNextWordInSentenceExists(rootFunction, nextLevel, wordTmp, filter, "GetPossibleCandidates") &&
                         !WordIQ.NextNextWordInSentenceCapitalized(rootFunction, nextLevel, wordTmp, filter, "GetPossibleCandidates") &&
-                        !WordIQ.NextNextWordInSentenceCapitalized(rootFunction, nextLevel, wordTmp, filter, "GetPossibleCandidates"))))
+                        !WordIQ.NextNextWordInSentenceCapitalizedMixed(rootFunction, nextLevel, wordTmp, filter, "GetPossibleCandidates"))))
                     {
                         if (WordHasNotBeenProcessed(rootFunction, nextLevel, hashtableProcessed, wordTmp, filter, "GetPossibleCandidates"))
                         {
