@@ -319,8 +319,7 @@ namespace Symenex.Filters.PreProcessors
         {
             int newLevel = level + 1;
             // These tables are shared statics created lazily. Whichever of Outward and Inward runs
-            // first fills hashtableOutward2, and the two methods fill it with different letters,
-            // so later results depend on the call order.
+            // first fills them, and both methods fill them with the same letters.
             if (hashtableOutward0 == null)
             {
                 hashtableOutward0 = new Hashtable();
@@ -442,20 +441,11 @@ namespace Symenex.Filters.PreProcessors
             if (hashtableOutward2 == null)
             {
                 hashtableOutward2 = new Hashtable();
-                hashtableOutward2.Add('A', null);
-                hashtableOutward2.Add('B', null);
-                hashtableOutward2.Add('C', null);
-                hashtableOutward2.Add('D', null);
-                hashtableOutward2.Add('E', null);
-                hashtableOutward2.Add('F', null);
-                hashtableOutward2.Add('G', null);
-                hashtableOutward2.Add('H', null);
-                hashtableOutward2.Add('J', null);
-                hashtableOutward2.Add('K', null);
-                hashtableOutward2.Add('S', null);
-                hashtableOutward2.Add('T', null);
-                hashtableOutward2.Add('U', null);
-                hashtableOutward2.Add('W', null);
+                hashtableOutward2.Add('I', null);
+                hashtableOutward2.Add('L', null);
+                hashtableOutward2.Add('O', null);
+                hashtableOutward2.Add('Q', null);
+                hashtableOutward2.Add('Z', null);
             }
             if (hashtableInward0 == null)
             {
@@ -514,10 +504,14 @@ namespace Symenex.Filters.PreProcessors
 
             //parse document in descending order to see if there is an address delimiter found, if there is then there is no need to go on.
             WordIQ wordIQWalk = wordIQ;
-            // wordIQWalk may become null once the document start is reached. A longer delimiter
-            // list would then dereference null.
+            // wordIQWalk may become null once the document start is reached. The match then fails.
             for (int delimiterCollectionCounter = listDelimiter.Count - 1; delimiterCollectionCounter >= 0; delimiterCollectionCounter--)
             {
+                if (wordIQWalk == null)
+                {
+                    boolReturnValue = false;
+                    break;
+                }
                 if (wordIQWalk.WordType == listDelimiter[delimiterCollectionCounter].WordType)
                 {
                     if (wordIQWalk.WordType == eWordType.APunctuation)
@@ -656,7 +650,7 @@ namespace Symenex.Filters.PreProcessors
                                     if (hashtable.ContainsKey(sbTestPostcity.ToString()))
                                     {
                                         //install wordslists.
-                                        for (int wordsCounter = listWordIQ.Count - 1; wordsCounter >= 0; wordsCounter--)
+                                        for (int wordsCounter = 0; wordsCounter < listWordIQ.Count; wordsCounter++)
                                         {
                                             groupWordAddressCandidate.InsertWord(listWordIQ[wordsCounter], 0);
                                         }
