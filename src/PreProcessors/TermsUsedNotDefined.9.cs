@@ -288,6 +288,9 @@ namespace Symenex.Filters.PreProcessors
                                         if (wordIQCandidate == null)
                                         {
                                             LogSkipMessageForAddress(rootFunction, level, "ApplySidedFiltersAddressUS", "ApplySidedFiltersAddressUS", terms[i]);
+                                            stringTag = string.Empty;
+                                            groupWordAddressCandidate.Dispose();
+                                            groupWordAddressCandidate = new GroupWordsIQ(terms[i], eGroupWordsIQType.ADDRESS, dispatcher);
                                             continue;
                                         }
 
@@ -296,6 +299,9 @@ namespace Symenex.Filters.PreProcessors
                                         // it.
                                         if (IsSkipUSAddressWithWordIn(rootFunction, listWordIQExtendCandidates, nextLevel) == true)
                                         {
+                                            stringTag = string.Empty;
+                                            groupWordAddressCandidate.Dispose();
+                                            groupWordAddressCandidate = new GroupWordsIQ(terms[i], eGroupWordsIQType.ADDRESS, dispatcher);
                                             continue;
                                         }
 
@@ -308,6 +314,9 @@ namespace Symenex.Filters.PreProcessors
                                         if (ThereAreMoreThanOneNumericWordInAddress(rootFunction, nextLevel, wordIQStateCandidate, wordIQZipCandidate, listWordIQExtendCandidates, "ApplySidedFiltersAddressUS", "ApplySidedFiltersAddressUS"))
                                         {
                                             LogSkipMessageForAddress(rootFunction, level, "ApplySidedFiltersAddressUS", "ApplySidedFiltersAddressUS", terms[i]);
+                                            stringTag = string.Empty;
+                                            groupWordAddressCandidate.Dispose();
+                                            groupWordAddressCandidate = new GroupWordsIQ(terms[i], eGroupWordsIQType.ADDRESS, dispatcher);
                                             continue;
                                         }
 
