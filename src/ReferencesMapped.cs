@@ -625,6 +625,12 @@ namespace Symenex.Filters
                     var childNew = new GroupWordsIQ(childValuePair.Text, childValuePair.TextAll, Dispatcher);
                     childNew.AddWords(childValuePair.Words, childValuePair.Type);
 
+                    if (TermWasIgnoredForCurrentDocument(childNew) || Common.TermWasIgnoredForCurrentUser(DataObjectIQ, childNew.TextAll, "IGNORED_SECTION_REFERENCES_LIST"))
+                    {
+                        childNew.Dispose();
+                        continue;
+                    }
+
                     groupWordsIQParentNew.AddGroupWordsIQ(childNew);
                 }
 
