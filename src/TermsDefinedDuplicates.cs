@@ -149,10 +149,11 @@ namespace Symenex.Filters
         {
             // Terms are grouped by exact definition text in a sorted list, so parents come out in
             // ordinal key order. Inside each group, definitions are keyed by GetHashCode; a
-            // definition whose hash is already present is skipped, so it is seen once.
+            // definition equal to one already present is skipped, so it is seen once, and a
+            // distinct definition with the same hash takes the next free key.
             dataResult.RemoveResultChildrenCount = 2;
             var dicWordXtoWordY = new SortedList<string, SortedList<int, GroupWordsIQ>>();
-            var dicDescriptionXtoRunsText = new Dictionary<int, string>();
+            var dicDescriptionXtoRunsText = new Dictionary<Tuple<string, int>, string>();
             for (int i = 0; i < descriptionsIQ.Count; i++)
             {
                 var descriptionIQ = descriptionsIQ[i];
@@ -171,12 +172,15 @@ namespace Symenex.Filters
                             if (!dicWordXtoWordY.ContainsKey(termDefined))
                                 dicWordXtoWordY.Add(termDefined, new SortedList<int, GroupWordsIQ>());
                             var groupWordsIQHash = descriptionIQ.Definitions[intCountDefinition].GetHashCode();
+                            while (dicWordXtoWordY[termDefined].ContainsKey(groupWordsIQHash) &&
+                                   !dicWordXtoWordY[termDefined][groupWordsIQHash].Equals(descriptionIQ.Definitions[intCountDefinition]))
+                                groupWordsIQHash++;
                             if (!dicWordXtoWordY[termDefined].ContainsKey(groupWordsIQHash))
                             {
                                 dicWordXtoWordY[termDefined].Add(groupWordsIQHash, descriptionIQ.Definitions[intCountDefinition]);
-                                // Keyed by the same hash, so an equal hash under a different term
-                                // text would make Add throw.
-                                dicDescriptionXtoRunsText.Add(groupWordsIQHash,
+                                // Keyed by the term text and the same key, so equal hashes under
+                                // different term texts stay apart.
+                                dicDescriptionXtoRunsText.Add(Tuple.Create(termDefined, groupWordsIQHash),
                                                          runsWordMLTermDefined.ToString());
                             }
                         }
@@ -229,7 +233,7 @@ namespace Symenex.Filters
                     for (int x = 0; x < dicWordXtoWordY.Values[index].Values.Count; x++)
                     {
                         var gwsIQChild = dicWordXtoWordY.Values[index].Values[x];
-                        var stringName = dicDescriptionXtoRunsText[dicWordXtoWordY.Values[index].Values[x].GetHashCode()];
+                        var stringName = dicDescriptionXtoRunsText[Tuple.Create(dicWordXtoWordY.Keys[index], dicWordXtoWordY.Values[index].Keys[x])];
                         if (stringName.Length > intMaxLengthDescription)
                             stringName = stringName.Substring(0, intMaxLengthDescription);
                         
