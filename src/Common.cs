@@ -3504,7 +3504,7 @@ namespace Symenex.Filters
                     return;
 
                 }
-                ((DataSet)obj).ReadXml(fileInfoData.FullName);
+                obj.ReadXml(fileInfoData.FullName);
                 // Single quotes are doubled so that terms containing apostrophes form a valid
                 // DataTable filter expression.
                 DataRow[] dataRowSelection = obj.SideFilter.Select(
@@ -3526,8 +3526,8 @@ namespace Symenex.Filters
                     }
                 }
 
-                ((DataSet)obj).AcceptChanges();
-                ((DataSet)obj).WriteXml(fileInfoData.FullName);
+                obj.AcceptChanges();
+                obj.WriteXml(fileInfoData.FullName);
             }
         }
 

@@ -84,7 +84,7 @@ namespace Symenex.Filters
 
             // Reset and release bracket the load: results not marked as existing during this run
             // are released from the GUI afterwards.
-            dataResult.RunReset_ExistsInCurrentResults((Hashtable)null);
+            dataResult.RunReset_ExistsInCurrentResults(null);
             LoadResultsNumberingDetected(dataResult, documentIQ.StoriesParagraphsAll, intMaxLengthDescription, dictionaryParagraphsExclusions, dispatcher);
             dataResult.RunReleaseFromGui_BasedOn_ExistsInCurrentResults();
         }

@@ -184,9 +184,9 @@ namespace Symenex.Filters
             numberingEngine.IgnoreWxyzInListNums = xyzToBePartOfNumbering;
 
             numberingEngine.DictionaryParagraphsExclusions = dictionaryParagraphsExclusions;
-            Dictionary<string, List<NumberingElement>> dictionaryNumberingElementsByText = ((NumberingEngine)numberingEngine).NumberingElementsByPattern;
-            Dictionary<string, List<NumberingElement>> dictionaryNumberingElements = ((NumberingEngine)numberingEngine).NumberingElementsByRawPatternNoPunctuation;
-            Dictionary<NumberingElement, int> dictionaryAllNumberingElements = ((NumberingEngine)numberingEngine).AllNumberingElementsIndexByNumberingElement;
+            Dictionary<string, List<NumberingElement>> dictionaryNumberingElementsByText = numberingEngine.NumberingElementsByPattern;
+            Dictionary<string, List<NumberingElement>> dictionaryNumberingElements = numberingEngine.NumberingElementsByRawPatternNoPunctuation;
+            Dictionary<NumberingElement, int> dictionaryAllNumberingElements = numberingEngine.AllNumberingElementsIndexByNumberingElement;
             List<NumberingElement> listAllNumberingElements = dictionaryAllNumberingElements.Keys.ToList<NumberingElement>();
             // Starts as every reference in the changed paragraphs; those reached through a key
             // phrase are removed below, leaving the rest for the ambiguity check.

@@ -327,7 +327,7 @@ namespace Symenex.Filters
             groupWordIQKeysParagraphFoundReference = FilterReferencesToLegislation(groupWordIQKeysParagraphFoundReference, legislationFound).ToList();
 
             Dictionary<eSideFilterType, Dictionary<string, Dictionary<eSideFilterTriggersCollectionType, object>>> sideFilters =
-                (Dictionary<eSideFilterType, Dictionary<string, Dictionary<eSideFilterTriggersCollectionType, object>>>)DataObjectIQ.SideFilters;
+                DataObjectIQ.SideFilters;
 
             // Lookup into the side-filter tables; throws if the Math_And_Symbols CharacterMap
             // entry is not loaded.

@@ -85,7 +85,7 @@ namespace Symenex.Filters
                 ProcessHelpers.LoadExclusions(dictionaryTOCParagraphsExclusions,
                     dictionaryTOAParagraphs);
             }
-            dataResult.RunReset_ExistsInCurrentResults((Hashtable)null);
+            dataResult.RunReset_ExistsInCurrentResults(null);
             List<DescriptionIQ> descriptionsIq =
                 dataObjectIQ.GetRunDescriptions(eDescriptionType.Definition);
             descriptionsIq.AddRange(dataObjectIQ.GetRunDescriptions(eDescriptionType.Property).Where(x=>x.Linked).ToList());

@@ -137,7 +137,7 @@ namespace Symenex.Filters
             dataResult.ResultComparisonGroups = DocumentIQ.GetComparisonGroupTextPosition();
             // The character map is looked up from side filters by fixed keys; a missing
             // CharacterMap entry throws here before any result is loaded.
-            var characterMap = ((Hashtable)((Dictionary<eSideFilterType, Dictionary<string, Dictionary<eSideFilterTriggersCollectionType, object>>>)DataObjectIQ.SideFilters)[eSideFilterType.CharacterMap]["CharacterMap"][eSideFilterTriggersCollectionType.Translations]);
+            var characterMap = ((Hashtable)DataObjectIQ.SideFilters[eSideFilterType.CharacterMap]["CharacterMap"][eSideFilterTriggersCollectionType.Translations]);
             for (int i = 0; i < descriptionsIQ.Count; i++)
             {
                 var descriptionIQ = descriptionsIQ[i];
@@ -220,7 +220,7 @@ namespace Symenex.Filters
             {
                 var textExtendedIQ = new TextExtendedIQ(groupWord.RunsWordML, eCompareTypeSpacesHyphenes.CompareFullInstance);
                 var textAllExtendedIQ = new TextExtendedIQ(groupWord.RunsWordML, eCompareTypeSpacesHyphenes.CompareFullInstance);
-                var characterMap = ((Hashtable)((Dictionary<eSideFilterType, Dictionary<string, Dictionary<eSideFilterTriggersCollectionType, object>>>)DataObjectIQ.SideFilters)[eSideFilterType.CharacterMap]["CharacterMap"][eSideFilterTriggersCollectionType.Translations]);
+                var characterMap = ((Hashtable)DataObjectIQ.SideFilters[eSideFilterType.CharacterMap]["CharacterMap"][eSideFilterTriggersCollectionType.Translations]);
                 var groupWordTranslated = new GroupWordsIQ(textExtendedIQ, textAllExtendedIQ, characterMap, Dispatcher);
                 groupWordTranslated.AddWords(groupWord.Words);
                 groupWordTextAllToCheck = groupWordTranslated.TextAll.Trim();
@@ -294,13 +294,13 @@ namespace Symenex.Filters
             var result = true;
             // Each level of the nested side-filter map is created on demand so the final lookup
             // cannot miss a key.
-            if (!((Dictionary<eSideFilterType, Dictionary<string, Dictionary<eSideFilterTriggersCollectionType, object>>>)DataObjectIQ.SideFiltersRun).ContainsKey(eSideFilterType.CommonPLChar))
-                ((Dictionary<eSideFilterType, Dictionary<string, Dictionary<eSideFilterTriggersCollectionType, object>>>)DataObjectIQ.SideFiltersRun).Add(eSideFilterType.CommonPLChar, new Dictionary<string, Dictionary<eSideFilterTriggersCollectionType, object>>());
-            if (!((Dictionary<eSideFilterType, Dictionary<string, Dictionary<eSideFilterTriggersCollectionType, object>>>)DataObjectIQ.SideFiltersRun)[eSideFilterType.CommonPLChar].ContainsKey("IGNORED_TERMS_DEFINED_BUT_NOT_CAPITALIZED_LIST"))
-                ((Dictionary<eSideFilterType, Dictionary<string, Dictionary<eSideFilterTriggersCollectionType, object>>>)DataObjectIQ.SideFiltersRun)[eSideFilterType.CommonPLChar].Add("IGNORED_TERMS_DEFINED_BUT_NOT_CAPITALIZED_LIST", new Dictionary<eSideFilterTriggersCollectionType, object>());
-            if (!((Dictionary<eSideFilterType, Dictionary<string, Dictionary<eSideFilterTriggersCollectionType, object>>>)DataObjectIQ.SideFiltersRun)[eSideFilterType.CommonPLChar]["IGNORED_TERMS_DEFINED_BUT_NOT_CAPITALIZED_LIST"].ContainsKey(eSideFilterTriggersCollectionType.SingleTrigger))
-                ((Dictionary<eSideFilterType, Dictionary<string, Dictionary<eSideFilterTriggersCollectionType, object>>>)DataObjectIQ.SideFiltersRun)[eSideFilterType.CommonPLChar]["IGNORED_TERMS_DEFINED_BUT_NOT_CAPITALIZED_LIST"].Add(eSideFilterTriggersCollectionType.SingleTrigger, new Hashtable());
-            var hashTable = ((Hashtable)((Dictionary<eSideFilterType, Dictionary<string, Dictionary<eSideFilterTriggersCollectionType, object>>>)DataObjectIQ.SideFiltersRun)[eSideFilterType.CommonPLChar]["IGNORED_TERMS_DEFINED_BUT_NOT_CAPITALIZED_LIST"][eSideFilterTriggersCollectionType.SingleTrigger]);
+            if (!DataObjectIQ.SideFiltersRun.ContainsKey(eSideFilterType.CommonPLChar))
+                DataObjectIQ.SideFiltersRun.Add(eSideFilterType.CommonPLChar, new Dictionary<string, Dictionary<eSideFilterTriggersCollectionType, object>>());
+            if (!DataObjectIQ.SideFiltersRun[eSideFilterType.CommonPLChar].ContainsKey("IGNORED_TERMS_DEFINED_BUT_NOT_CAPITALIZED_LIST"))
+                DataObjectIQ.SideFiltersRun[eSideFilterType.CommonPLChar].Add("IGNORED_TERMS_DEFINED_BUT_NOT_CAPITALIZED_LIST", new Dictionary<eSideFilterTriggersCollectionType, object>());
+            if (!DataObjectIQ.SideFiltersRun[eSideFilterType.CommonPLChar]["IGNORED_TERMS_DEFINED_BUT_NOT_CAPITALIZED_LIST"].ContainsKey(eSideFilterTriggersCollectionType.SingleTrigger))
+                DataObjectIQ.SideFiltersRun[eSideFilterType.CommonPLChar]["IGNORED_TERMS_DEFINED_BUT_NOT_CAPITALIZED_LIST"].Add(eSideFilterTriggersCollectionType.SingleTrigger, new Hashtable());
+            var hashTable = ((Hashtable)DataObjectIQ.SideFiltersRun[eSideFilterType.CommonPLChar]["IGNORED_TERMS_DEFINED_BUT_NOT_CAPITALIZED_LIST"][eSideFilterTriggersCollectionType.SingleTrigger]);
             // A term already on the custom list returns false and is neither stored again nor
             // removed from the view.
             if (!hashTable.ContainsKey(groupWordsIQ.TextAll))
@@ -323,11 +323,11 @@ namespace Symenex.Filters
             if (DataObjectIQ == null)
                 return false;
             var result = true;
-            if (((Dictionary<eSideFilterType, Dictionary<string, Dictionary<eSideFilterTriggersCollectionType, object>>>)DataObjectIQ.SideFiltersRun).ContainsKey(eSideFilterType.CommonPLChar))
-                if (((Dictionary<eSideFilterType, Dictionary<string, Dictionary<eSideFilterTriggersCollectionType, object>>>)DataObjectIQ.SideFiltersRun)[eSideFilterType.CommonPLChar].ContainsKey("IGNORED_TERMS_DEFINED_BUT_NOT_CAPITALIZED_LIST"))
-                    if (((Dictionary<eSideFilterType, Dictionary<string, Dictionary<eSideFilterTriggersCollectionType, object>>>)DataObjectIQ.SideFiltersRun)[eSideFilterType.CommonPLChar]["IGNORED_TERMS_DEFINED_BUT_NOT_CAPITALIZED_LIST"].ContainsKey(eSideFilterTriggersCollectionType.SingleTrigger))
+            if (DataObjectIQ.SideFiltersRun.ContainsKey(eSideFilterType.CommonPLChar))
+                if (DataObjectIQ.SideFiltersRun[eSideFilterType.CommonPLChar].ContainsKey("IGNORED_TERMS_DEFINED_BUT_NOT_CAPITALIZED_LIST"))
+                    if (DataObjectIQ.SideFiltersRun[eSideFilterType.CommonPLChar]["IGNORED_TERMS_DEFINED_BUT_NOT_CAPITALIZED_LIST"].ContainsKey(eSideFilterTriggersCollectionType.SingleTrigger))
                     {
-                        var hashTable = ((Hashtable)((Dictionary<eSideFilterType, Dictionary<string, Dictionary<eSideFilterTriggersCollectionType, object>>>)DataObjectIQ.SideFiltersRun)[eSideFilterType.CommonPLChar]["IGNORED_TERMS_DEFINED_BUT_NOT_CAPITALIZED_LIST"][eSideFilterTriggersCollectionType.SingleTrigger]);
+                        var hashTable = ((Hashtable)DataObjectIQ.SideFiltersRun[eSideFilterType.CommonPLChar]["IGNORED_TERMS_DEFINED_BUT_NOT_CAPITALIZED_LIST"][eSideFilterTriggersCollectionType.SingleTrigger]);
                         // Disabled only when the term is already on the list; with no list yet the
                         // command stays available.
                         if (hashTable != null && hashTable.ContainsKey(groupWordsIQ.TextAll))

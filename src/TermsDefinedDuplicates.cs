@@ -187,7 +187,7 @@ namespace Symenex.Filters
                     }
                 }
             }
-            var xmlCharacterTranslation = (Hashtable)((Dictionary<eSideFilterType, Dictionary<string, Dictionary<eSideFilterTriggersCollectionType, object>>>) DataObjectIQ.SideFilters)[eSideFilterType.CharacterMap]["CharacterMap"][eSideFilterTriggersCollectionType.Text_Triggers];
+            var xmlCharacterTranslation = (Hashtable)DataObjectIQ.SideFilters[eSideFilterType.CharacterMap]["CharacterMap"][eSideFilterTriggersCollectionType.Text_Triggers];
             for (var index = 0; index < dicWordXtoWordY.Count; index++)
             {
                 // A text with one definition is not a duplicate. Two different definitions of the
@@ -371,16 +371,16 @@ namespace Symenex.Filters
             var returnValue = true;
             // Each missing level of the nested side-filter map is created, so the hashtable below
             // always exists.
-            if (!((Dictionary<eSideFilterType, Dictionary<string, Dictionary<eSideFilterTriggersCollectionType, object>>>)DataObjectIQ.SideFiltersRun).ContainsKey(eSideFilterType.ExcludedPermNoTermsFDupes))
-                ((Dictionary<eSideFilterType, Dictionary<string, Dictionary<eSideFilterTriggersCollectionType, object>>>)DataObjectIQ.SideFiltersRun).Add(eSideFilterType.ExcludedPermNoTermsFDupes, new Dictionary<string, Dictionary<eSideFilterTriggersCollectionType, object>>());
+            if (!DataObjectIQ.SideFiltersRun.ContainsKey(eSideFilterType.ExcludedPermNoTermsFDupes))
+                DataObjectIQ.SideFiltersRun.Add(eSideFilterType.ExcludedPermNoTermsFDupes, new Dictionary<string, Dictionary<eSideFilterTriggersCollectionType, object>>());
 
-            if (!((Dictionary<eSideFilterType, Dictionary<string, Dictionary<eSideFilterTriggersCollectionType, object>>>)DataObjectIQ.SideFiltersRun)[eSideFilterType.ExcludedPermNoTermsFDupes].ContainsKey("IGNORED_TERMS_DEFINED_DUPLICATES_LIST"))
-                ((Dictionary<eSideFilterType, Dictionary<string, Dictionary<eSideFilterTriggersCollectionType, object>>>)DataObjectIQ.SideFiltersRun)[eSideFilterType.ExcludedPermNoTermsFDupes].Add("IGNORED_TERMS_DEFINED_DUPLICATES_LIST", new Dictionary<eSideFilterTriggersCollectionType, object>());
+            if (!DataObjectIQ.SideFiltersRun[eSideFilterType.ExcludedPermNoTermsFDupes].ContainsKey("IGNORED_TERMS_DEFINED_DUPLICATES_LIST"))
+                DataObjectIQ.SideFiltersRun[eSideFilterType.ExcludedPermNoTermsFDupes].Add("IGNORED_TERMS_DEFINED_DUPLICATES_LIST", new Dictionary<eSideFilterTriggersCollectionType, object>());
 
-            if (!((Dictionary<eSideFilterType, Dictionary<string, Dictionary<eSideFilterTriggersCollectionType, object>>>)DataObjectIQ.SideFiltersRun)[eSideFilterType.ExcludedPermNoTermsFDupes]["IGNORED_TERMS_DEFINED_DUPLICATES_LIST"].ContainsKey(eSideFilterTriggersCollectionType.Text_Triggers))
-                ((Dictionary<eSideFilterType, Dictionary<string, Dictionary<eSideFilterTriggersCollectionType, object>>>)DataObjectIQ.SideFiltersRun)[eSideFilterType.ExcludedPermNoTermsFDupes]["IGNORED_TERMS_DEFINED_DUPLICATES_LIST"].Add(eSideFilterTriggersCollectionType.Text_Triggers, new Hashtable());
+            if (!DataObjectIQ.SideFiltersRun[eSideFilterType.ExcludedPermNoTermsFDupes]["IGNORED_TERMS_DEFINED_DUPLICATES_LIST"].ContainsKey(eSideFilterTriggersCollectionType.Text_Triggers))
+                DataObjectIQ.SideFiltersRun[eSideFilterType.ExcludedPermNoTermsFDupes]["IGNORED_TERMS_DEFINED_DUPLICATES_LIST"].Add(eSideFilterTriggersCollectionType.Text_Triggers, new Hashtable());
 
-            var ignoredTermsHash = (Hashtable)((Dictionary<eSideFilterType, Dictionary<string, Dictionary<eSideFilterTriggersCollectionType, object>>>)DataObjectIQ.SideFiltersRun)[eSideFilterType.ExcludedPermNoTermsFDupes]["IGNORED_TERMS_DEFINED_DUPLICATES_LIST"][eSideFilterTriggersCollectionType.Text_Triggers];
+            var ignoredTermsHash = (Hashtable)DataObjectIQ.SideFiltersRun[eSideFilterType.ExcludedPermNoTermsFDupes]["IGNORED_TERMS_DEFINED_DUPLICATES_LIST"][eSideFilterTriggersCollectionType.Text_Triggers];
 
             if (!ignoredTermsHash.ContainsKey(groupWordsIQ.TextAll))
             {
@@ -406,12 +406,12 @@ namespace Symenex.Filters
             if (DataObjectIQ == null) return false;
 
             var canExecut = true;
-            if (((Dictionary<eSideFilterType, Dictionary<string, Dictionary<eSideFilterTriggersCollectionType, object>>>)DataObjectIQ.SideFiltersRun).ContainsKey(eSideFilterType.ExcludedPermNoTermsFDupes) &&
-                ((Dictionary<eSideFilterType, Dictionary<string, Dictionary<eSideFilterTriggersCollectionType, object>>>)DataObjectIQ.SideFiltersRun)[eSideFilterType.ExcludedPermNoTermsFDupes].ContainsKey("IGNORED_TERMS_DEFINED_DUPLICATES_LIST") &&
-                ((Dictionary<eSideFilterType, Dictionary<string, Dictionary<eSideFilterTriggersCollectionType, object>>>)DataObjectIQ.SideFiltersRun)[eSideFilterType.ExcludedPermNoTermsFDupes]["IGNORED_TERMS_DEFINED_DUPLICATES_LIST"].ContainsKey(eSideFilterTriggersCollectionType.Text_Triggers))
+            if (DataObjectIQ.SideFiltersRun.ContainsKey(eSideFilterType.ExcludedPermNoTermsFDupes) &&
+                DataObjectIQ.SideFiltersRun[eSideFilterType.ExcludedPermNoTermsFDupes].ContainsKey("IGNORED_TERMS_DEFINED_DUPLICATES_LIST") &&
+                DataObjectIQ.SideFiltersRun[eSideFilterType.ExcludedPermNoTermsFDupes]["IGNORED_TERMS_DEFINED_DUPLICATES_LIST"].ContainsKey(eSideFilterTriggersCollectionType.Text_Triggers))
             {
                 Hashtable ignoredTermsHash =
-                    (Hashtable)((Dictionary<eSideFilterType, Dictionary<string, Dictionary<eSideFilterTriggersCollectionType, object>>>)DataObjectIQ.SideFiltersRun)[eSideFilterType.ExcludedPermNoTermsFDupes]["IGNORED_TERMS_DEFINED_DUPLICATES_LIST"][eSideFilterTriggersCollectionType.Text_Triggers];
+                    (Hashtable)DataObjectIQ.SideFiltersRun[eSideFilterType.ExcludedPermNoTermsFDupes]["IGNORED_TERMS_DEFINED_DUPLICATES_LIST"][eSideFilterTriggersCollectionType.Text_Triggers];
 
                 if (ignoredTermsHash != null && ignoredTermsHash.ContainsKey(groupWordsIQ.TextAll))
                     canExecut = false;

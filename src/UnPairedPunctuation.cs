@@ -124,13 +124,13 @@ namespace Symenex.Filters
         public void LoadResults(DataResult dataResult, bool loadAll)
         {
             var listParagraphsToProcess = (List<ParagraphIQ>)DataObjectIQ.GetRunData("rd_list_paragraphs_to_process");
-            var pairedPunctuations = (Dictionary<string, string>)DataObjectIQ.GetDataDictionary_StringString("pd_symenex_pairedpunctuationlegend");
+            var pairedPunctuations = DataObjectIQ.GetDataDictionary_StringString("pd_symenex_pairedpunctuationlegend");
             var intQtySpaces = (int)DataObjectIQ.GetRunData("rd_enforce_number_of_spaces_after_sentence_count");
-            var unpairedPunctuations = (Dictionary<string, string>)DataObjectIQ.GetDataDictionary_StringString("pd_symenex_pairedpunctuation");
+            var unpairedPunctuations = DataObjectIQ.GetDataDictionary_StringString("pd_symenex_pairedpunctuation");
             var boolEnforceAfterDotSpaces = (bool)DataObjectIQ.GetRunData("rd_enforce_number_Of_Spaces_After_Sentence");
             // If the exclusion terms are not a Hashtable, an empty one is used, so no numbering is
             // excluded.
-            var mistakeExclusions = ((Dictionary<eSideFilterType, Dictionary<string, Dictionary<eSideFilterTriggersCollectionType, object>>>)DataObjectIQ.SideFilters)[eSideFilterType.Editing_Mistake_Exclusion]["Editing_Mistake_Exclusion"][eSideFilterTriggersCollectionType.Terms] as Hashtable ?? new Hashtable();
+            var mistakeExclusions = DataObjectIQ.SideFilters[eSideFilterType.Editing_Mistake_Exclusion]["Editing_Mistake_Exclusion"][eSideFilterTriggersCollectionType.Terms] as Hashtable ?? new Hashtable();
             // With loadAll false only changed paragraphs are processed, compared against the
             // cached result.
             List<ParagraphIQ> paragraphsIQ = Common.GetAllChangedParagraphs(DocumentIQ, listParagraphsToProcess, loadAll, CachedDataResult);
@@ -707,7 +707,7 @@ namespace Symenex.Filters
         {
             MarkAsNotReviewed(groupWordsIQ);
             bool success = true;
-            var sideFiltersRun = (Dictionary<eSideFilterType, Dictionary<string, Dictionary<eSideFilterTriggersCollectionType, object>>>)DataObjectIQ.SideFiltersRun;
+            var sideFiltersRun = DataObjectIQ.SideFiltersRun;
             if (!sideFiltersRun.ContainsKey(eSideFilterType.Ignored_Errors_And_Terms))
                 sideFiltersRun.Add(eSideFilterType.Ignored_Errors_And_Terms, new Dictionary<string, Dictionary<eSideFilterTriggersCollectionType, object>>());
             if (!sideFiltersRun[eSideFilterType.Ignored_Errors_And_Terms].ContainsKey("IGNORED_UNPAIRED_PUNCTUATION_LIST"))

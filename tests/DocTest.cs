@@ -101,7 +101,7 @@ namespace Symenex.Tests
                 if (part.Length > 4 && part[0] == part[1] && "*_/".IndexOf(part[0]) >= 0)
                 {
                     text = part.Substring(2, part.Length - 4);
-                    run.Append(new W.RunProperties(part[0] == '*' ? new W.Bold() : part[0] == '/' ? new W.Italic() : (OpenXmlElement)new W.Underline { Val = W.UnderlineValues.Single }));
+                    run.Append(new W.RunProperties(part[0] == '*' ? new W.Bold() : part[0] == '/' ? new W.Italic() : new W.Underline { Val = W.UnderlineValues.Single }));
                 }
                 run.Append(new W.Text(text) { Space = SpaceProcessingModeValues.Preserve });
                 paragraph.Append(run);

@@ -314,7 +314,7 @@ namespace Symenex.IQ.Build
             bool isList = collectionType == eSideFilterTriggersCollectionType.StringTriggers || collectionType == eSideFilterTriggersCollectionType.TitleOnly;
             if (!collections.TryGetValue(collectionType, out triggers))
             {
-                triggers = isList ? (object)new List<string[]>() : new Hashtable();
+                triggers = isList ? new List<string[]>() : new Hashtable();
                 collections.Add(collectionType, triggers);
             }
             foreach (string[] row in rows)

@@ -239,7 +239,7 @@ namespace Symenex.IQ.Build
         /// <summary>Logs the outcome of a test when logging is enabled.</summary>
         public static void LogStatus(string rootFunction, int level, string message, bool status, string filter, string callingFunction)
         {
-            LogStatus(rootFunction, level, (WordIQ)null, message, status, filter, callingFunction);
+            LogStatus(rootFunction, level, null, message, status, filter, callingFunction);
         }
 
         /// <summary>Logs the outcome of a test on a word (which may be null) when logging is enabled.</summary>

@@ -50,7 +50,7 @@ namespace Symenex.Filters.PreProcessors
             }
             
             // Definitions without a document id belong to the current document (number 1)
-            string documentFullName = ((Object)dataObjectIq.GetRunData("rd_documentfullname")).ToString();
+            string documentFullName = dataObjectIq.GetRunData("rd_documentfullname").ToString();
             List<DescriptionIQ> definitionsIq = dataObjectIq.GetRunDescriptions(eDescriptionType.Definition);
             foreach (DescriptionIQ definition in definitionsIq)
             {

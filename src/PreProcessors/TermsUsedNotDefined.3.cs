@@ -345,7 +345,7 @@ namespace Symenex.Filters.PreProcessors
                 ParagraphIQ currentParagraph = words[i].Sentence.Paragraph;
                 // The key is the base object hash, the same form used for the processed-word
                 // entries below.
-                var hashOfWord = ((object)words[i]).GetHashCode();
+                var hashOfWord = words[i].GetHashCode();
                 if (WordIQ.AlreadyProcessed(rootFunction, newLevel, hashtableProcessed, words[i], "GetCandidatesForTermsFiltered", "GetCandidatesForTermsFiltered"))
                 {
                     LogSkipMessage(rootFunction, newLevel, "GetCandidatesForTermsFiltered", words[i]);

@@ -38,7 +38,7 @@ namespace Symenex.Filters.PreProcessors
         {
             // The side filters are cast to the shape GetDynamicGroup expects. The groups are
             // loaded once for all instances.
-            var sideFilters = (Dictionary<eSideFilterType, Dictionary<string, Dictionary<eSideFilterTriggersCollectionType, object>>>)DataObjectIQ.SideFilters;
+            var sideFilters = DataObjectIQ.SideFilters;
 
             GROUP_G1 = Common.GetDynamicGroup("G1", sideFilters, DataObjectIQ.SideFiltersRegexes);
             GROUP_G2 = Common.GetDynamicGroup("G2", sideFilters, DataObjectIQ.SideFiltersRegexes);
