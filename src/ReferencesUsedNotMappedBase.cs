@@ -464,7 +464,6 @@ namespace Symenex.Filters
 
         private bool TermWasIgnored(GroupWordsIQ groupWord)
         {
-            string temp = Common.RemoveInvalidXmlChars(groupWord.TextAll).Trim();
             return TermWasIgnoredForCurrentDocument(groupWord);
         }
 

@@ -1252,8 +1252,6 @@ namespace Symenex.Filters.PreProcessors
                 List<GroupWordsIQ> listFamilyGroup = new List<GroupWordsIQ>();
                 GroupWordsIQ groupWordIQToProcess = listKeyGroupWordIQFamilies[i];
 
-                float singleGroupWordIQToProcessWeightContent = groupWordIQToProcess.WeightContent;
-
                 if (!hashtableProcessed.ContainsKey(groupWordIQToProcess))
                 {
                     hashtableProcessed.Add(groupWordIQToProcess, groupWordIQToProcess);
@@ -1300,13 +1298,9 @@ namespace Symenex.Filters.PreProcessors
             {
                 GroupWordsIQ groupWordIQToProcess = listFamilyGroup[i];
 
-                float singleGroupWordIQToProcessWeightContent = groupWordIQToProcess.WeightContent;
-
                 if (hashtableProcessed[groupWordIQToProcess] == null)
                 {
                     hashtableProcessed[groupWordIQToProcess] = groupWordIQToProcess;
-
-                    string preffixChar = String.Empty.PadRight(intIntoDeep * 4); // Decorative log preffix
 
                     if (ProcessListForFamilies(groupWordIQToProcess, hashtableProcessed, listFamilyGroup, listBase, hashtableAutomaticExtension, intConsistentMinimumWordWeight, intInconsistentMatchingSensitivity, intInconsistentFillerSensitivity, dispatcher, intIntoDeep))
                     {
