@@ -12,77 +12,77 @@ using Xunit;
 namespace Symenex.Tests
 {
     /// <summary>
-    /// One test a job (PLAN.md J1-J24), run as the start runs it.
+    /// One test a job, run as the start runs it.
     /// </summary>
     public class JobTests : DocTest
     {
         private const string Seller = "\"Seller\" means ABC Limited.";
 
         [Fact]
-        public void J01_TermsDefined()
+        public void TermsDefined()
         {
             var check = new Check(Docx(Seller, "The Seller sells."), "TermsDefined");
             Assert.Equal(new[] { "Seller", "Seller/" + Seller, "Seller/Seller" }, check.Tree);
         }
 
         [Fact]
-        public void J02_TermsUsedNotDefined()
+        public void TermsUsedNotDefined()
         {
             var check = new Check(Docx(Seller, "The Seller sells to the Purchaser, a client of XYZ Limited in London, on Monday."), "TermsUsedNotDefined");
             Assert.Equal(new[] { "Purchaser", "Purchaser/Purchaser" }, check.Tree);
         }
 
         [Fact]
-        public void J03_TermsDefinedNotUsed()
+        public void TermsDefinedNotUsed()
         {
             var check = new Check(Docx(Seller, "\"Deposit\" means ten pounds.", "The Seller sells."), "TermsDefinedNotUsed");
             Assert.Equal(new[] { "Deposit" }, check.Tree);
         }
 
         [Fact]
-        public void J04_TermsDefinedAfterUsed()
+        public void TermsDefinedAfterUsed()
         {
             var check = new Check(Docx("The Seller sells.", Seller), "TermsDefinedAfterUsed");
             Assert.Equal(new[] { "Seller", "Seller/Seller" }, check.Tree);
         }
 
         [Fact]
-        public void J05_TermsDefinedDuplicates()
+        public void TermsDefinedDuplicates()
         {
             var check = new Check(Docx(Seller, "The Seller sells.", "\"Seller\" means XYZ Limited."), "TermsDefinedDuplicates");
             Assert.Equal(new[] { "Seller", "Seller/Seller", "Seller/Seller" }, check.Tree);
         }
 
         [Fact]
-        public void J06_TermsDefinedInconsistentFormatting()
+        public void TermsDefinedInconsistentFormatting()
         {
             var check = new Check(Docx(Seller, "The Seller sells and the seller delivers."), "TermsDefinedInconsistentFormatting");
             Assert.Equal(new[] { "Seller", "Seller/seller" }, check.Tree);
         }
 
         [Fact]
-        public void J07_TermsDefinedSectionNoOrder()
+        public void TermsDefinedSectionNoOrder()
         {
             var check = new Check(Docx("Definitions", "\"Buyer\" means XYZ Limited.", Seller, "\"Goods\" means the goods sold.", "The Buyer buys the Goods from the Seller."), "TermsDefinedSectionNoOrder");
             Assert.Equal(new[] { "Goods" }, check.Tree);
         }
 
         [Fact]
-        public void J08_TermsDefinedButNotCapitalized()
+        public void TermsDefinedButNotCapitalized()
         {
             var check = new Check(Docx("\"purchase Price\" means the price.", "The purchase Price is paid."), "TermsDefinedButNotCapitalized");
             Assert.Equal(new[] { "purchase Price" }, check.Tree);
         }
 
         [Fact]
-        public void J09_InconsistentNumbering()
+        public void InconsistentNumbering()
         {
             var check = new Check(Docx("1. Sale", "2. Payment", "4. Delivery"), "InconsistentNumbering");
             Assert.Equal(new[] { "4. Delivery" }, check.Parents);
         }
 
         [Fact]
-        public void J10_InconsistentPhrases()
+        public void InconsistentPhrases()
         {
             const string phrase = "deliver the Goods to the Buyer at the agreed", first = "The Seller shall " + phrase + " place of delivery on time.", second = "The Seller will " + phrase;
             var check = new Check(Docx(first, second + " location of delivery."), "InconsistentPhrases");
@@ -90,7 +90,7 @@ namespace Symenex.Tests
         }
 
         [Fact]
-        public void J10_InconsistentPhrases_StandardPhrase()
+        public void InconsistentPhrases_StandardPhrase()
         {
             var check = new Check(Docx("The Buyer shall notify the Seller as soon as reasonably practicable.", "The Seller shall repair any defect as soon as is reasonably practicable."), "InconsistentPhrases");
             const string phrase = "as soon as reasonably practicable";
@@ -99,14 +99,14 @@ namespace Symenex.Tests
         }
 
         [Fact]
-        public void J11_NumberingDetected()
+        public void NumberingDetected()
         {
             var check = new Check(Docx("#0: Sale", "#1: The Seller sells.", "#0: Payment"), "NumberingDetected");
             Assert.Equal(new[] { "I(0)L(1)P(1.)ID(1)S(Normal)T(Numeric)FP(1)", "I(0)L(2)P(1.1)ID(1)S(Normal)T(Numeric|Numeric)FP(1.1)", "I(0)L(1)P(2.)ID(1)S(Normal)T(Numeric)FP(2)" }, check.Tree);
         }
 
         [Fact]
-        public void J12_ReferencesDetected()
+        public void ReferencesDetected()
         {
             var check = new Check(Docx("1. Sale", "The Seller sells as set out in clause 2 and Schedule 3."), "ReferencesDetected");
             Assert.Equal(new[] { "2", "3" }, check.Tree);
@@ -121,56 +121,56 @@ namespace Symenex.Tests
         }
 
         [Fact]
-        public void J13_ReferencesMapped()
+        public void ReferencesMapped()
         {
             var check = new Check(Clauses("2.1"), "ReferencesMapped");
             Assert.Equal(new[] { "2.1 The Buyer pays.", "2.1 The Buyer pays./2.1" }, check.Tree);
         }
 
         [Fact]
-        public void J14_ReferencesMappedDocument()
+        public void ReferencesMappedDocument()
         {
             var check = new Check(Clauses("the Disclosure Letter"), "ReferencesMappedDocument");
             Assert.Equal(new[] { "Disclosure Letter", "Disclosure Letter/Disclosure Letter" }, check.Tree);
         }
 
         [Fact]
-        public void J15_ReferencesMappedKeyWord()
+        public void ReferencesMappedKeyWord()
         {
             var check = new Check(Clauses("Clause 2.1"), "ReferencesMappedKeyWord");
             Assert.Equal(new[] { "The Buyer pays.", "The Buyer pays./Clause 2.1" }, check.Tree);
         }
 
         [Fact]
-        public void J16_ReferencesMappedMultipleHits()
+        public void ReferencesMappedMultipleHits()
         {
             var check = new Check(Docx("1. Sale", "1.1 The Seller sells.", "Schedule 1", "1.1 The goods.", "2. Payment", "2.1 The Buyer pays as set out in 1.1."), "ReferencesMappedMultipleHits");
             Assert.Contains("1.1", check.Tree.Single());
         }
 
         [Fact]
-        public void J17_ReferencesToLegislation()
+        public void ReferencesToLegislation()
         {
             var check = new Check(Docx("1. Sale", "The Seller complies with section 7 of the Companies Act 2006."), "ReferencesToLegislation");
             Assert.Equal(new[] { "7", "7/7" }, check.Tree);
         }
 
         [Fact]
-        public void J18_ReferencesUsedNotMapped()
+        public void ReferencesUsedNotMapped()
         {
             var check = new Check(Clauses("Clause 2.1 and Clause 9.4"), "ReferencesUsedNotMapped");
             Assert.Equal(new[] { "9.4", "9.4/9.4" }, check.Tree);
         }
 
         [Fact]
-        public void J19_UnPairedPunctuation()
+        public void UnPairedPunctuation()
         {
             var check = new Check(Docx("The Buyer (the purchaser pays.", "The Seller [sells]."), "UnPairedPunctuation");
             Assert.Equal(new[] { "Unpaired round brackets", "Unpaired round brackets/(" }, check.Tree);
         }
 
         [Fact]
-        public void J20_ProperNouns()
+        public void ProperNouns()
         {
             var check = new Check(Docx("The goods are sold by ABC Limited in London."), "ProperNouns");
             Assert.Equal(new[] { "Companies and Organizations", "Companies and Organizations/ABC Limited", "Companies and Organizations/ABC Limited/ABC Limited", "Locations", "Locations/London", "Locations/London/London" }, check.Tree);
@@ -184,7 +184,7 @@ namespace Symenex.Tests
         }
 
         [Fact]
-        public void J21_IgnoreAndRestoreForDocument()
+        public void IgnoreAndRestoreForDocument()
         {
             string path = Purchaser();
             new Check(path, UsedNotDefined).Do("Ignore for current document", "Purchaser");
@@ -196,7 +196,7 @@ namespace Symenex.Tests
         }
 
         [Fact]
-        public void J21_IgnoreAndRestoreChildForDocument()
+        public void IgnoreAndRestoreChildForDocument()
         {
             string path = Docx("The Buyer (the purchaser pays.", "The Seller [sells.");
             new Check(path, "UnPairedPunctuation").Do("Ignore for current document", "(");
@@ -208,7 +208,7 @@ namespace Symenex.Tests
         }
 
         [Fact]
-        public void J22_MarkAsReviewed()
+        public void MarkAsReviewed()
         {
             string path = Purchaser();
             new Check(path, UsedNotDefined).Do("Mark as reviewed", "Purchaser");
@@ -219,7 +219,7 @@ namespace Symenex.Tests
         }
 
         [Fact]
-        public void J22_MarkChildAsReviewed()
+        public void MarkChildAsReviewed()
         {
             string path = Docx("The Buyer (the purchaser pays.");
             new Check(path, "UnPairedPunctuation").Do("Mark as reviewed", "(");
@@ -230,7 +230,7 @@ namespace Symenex.Tests
         }
 
         [Fact]
-        public void J23_CustomList()
+        public void CustomList()
         {
             string path = Purchaser();
             new Check(path, UsedNotDefined).Do("Add to Custom List", "Purchaser");
@@ -243,7 +243,7 @@ namespace Symenex.Tests
         }
 
         [Fact]
-        public void J24_SettingsAssistant()
+        public void SettingsAssistant()
         {
             var host = new Example.Host(Docx("'**Seller**' is ABC Limited.", "'**Buyer**' is XYZ Limited.", "The Seller sells to the Buyer."));
             var container = new UnityContainer().AddExtension(new FiltersRegistration());
