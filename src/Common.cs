@@ -3495,7 +3495,7 @@ namespace Symenex.Filters
 
         private static void DeleteSideTrigger(string stringType, string stringTag, string stringTriggerCollectionType, string stringTriggerText)
         {
-            using (Symenex.IQ.Build.TermDefinitionStorage obj = new Symenex.IQ.Build.TermDefinitionStorage())
+            using (Symenex.IQ.Build.TermDefinitionStorage termDefinitionStorage = new Symenex.IQ.Build.TermDefinitionStorage())
             {
                 FileInfo fileInfoData = Symenex.IQ.Build.TermDefinitionStorage.USER_DATA_STORAGE_FILE;
                 // With no storage file there is nothing to delete.
@@ -3504,10 +3504,10 @@ namespace Symenex.Filters
                     return;
 
                 }
-                obj.ReadXml(fileInfoData.FullName);
+                termDefinitionStorage.ReadXml(fileInfoData.FullName);
                 // Single quotes are doubled so that terms containing apostrophes form a valid
                 // DataTable filter expression.
-                DataRow[] dataRowSelection = obj.SideFilter.Select(
+                DataRow[] dataRowSelection = termDefinitionStorage.SideFilter.Select(
                     string.Format
                         (
                         "FilterType='{0}' AND  Tag = '{1}' AND TriggerCollectionType = '{2}' AND T0 = '{3}'",
@@ -3526,8 +3526,8 @@ namespace Symenex.Filters
                     }
                 }
 
-                obj.AcceptChanges();
-                obj.WriteXml(fileInfoData.FullName);
+                termDefinitionStorage.AcceptChanges();
+                termDefinitionStorage.WriteXml(fileInfoData.FullName);
             }
         }
 

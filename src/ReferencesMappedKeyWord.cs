@@ -232,11 +232,11 @@ namespace Symenex.Filters
                                 {
                                     for (int j2 = 0; j2 < referencesMapped.Count; j2++)
                                     {
-                                        Symenex.IQ.Build.Numbering.NumberingElement n = referencesMapped[j2];
+                                        Symenex.IQ.Build.Numbering.NumberingElement numberingElement = referencesMapped[j2];
                                         // Throws if a mapped element is missing from
                                         // AllNumberingElements; both collections come from the
                                         // same numbering engine.
-                                        ParagraphIQ paragraphMappedNumberingElement = allNumberingElements[n];
+                                        ParagraphIQ paragraphMappedNumberingElement = allNumberingElements[numberingElement];
                                         if (!dictionaryParagraphsExclusions.ContainsKey(paragraphMappedNumberingElement.Position.ParagraphPositionHash))
                                         {
                                             var parentMapped = new GroupWordsIQ(paragraphMappedNumberingElement.WordsAll, eGroupWordsIQType.LocateTermsWithNamingIssues, Dispatcher);
@@ -342,28 +342,28 @@ namespace Symenex.Filters
         protected virtual Dictionary<int, Dictionary<String, Object[]>> GetMenuCommands()
         {
 
-            Dictionary<int, Dictionary<String, Object[]>> d = new Dictionary<int, Dictionary<String, Object[]>>();
+            Dictionary<int, Dictionary<String, Object[]>> dictionary = new Dictionary<int, Dictionary<String, Object[]>>();
 
-            var l1 = new Dictionary<String, Object[]>();
+            var dictionaryChildMenu = new Dictionary<String, Object[]>();
 
             // Ignoring is offered only while the disable-ignore file is absent; review commands
             // are always offered.
             if (!Common.DisableDocumentIgnoreFileExists())
             {
-                l1.Add(Resources.IGNORE_FOR_CURRENT_DOCUMENT, new object[] { new Function_Bool_1P_GroupWordsIQ(Ignore), 
+                dictionaryChildMenu.Add(Resources.IGNORE_FOR_CURRENT_DOCUMENT, new object[] { new Function_Bool_1P_GroupWordsIQ(Ignore), 
                                                                               new Function_Bool_1P_GroupWordsIQ(CanExecuteIgnoreForCurrentDocument) });
             }
 
-            l1.Add(Resources.MARK_AS_REVIEWED, new object[] { new Function_Bool_1P_GroupWordsIQ(_documentReviewHandler.ReviewParentOnly),
+            dictionaryChildMenu.Add(Resources.MARK_AS_REVIEWED, new object[] { new Function_Bool_1P_GroupWordsIQ(_documentReviewHandler.ReviewParentOnly),
                                                               new Function_Bool_1P_GroupWordsIQ(_documentReviewHandler.CanExecuteReviewForCurrentDocument) });
 
-            l1.Add(Resources.MARK_AS_NOT_REVIEWED, new object[] { new Function_Bool_1P_GroupWordsIQ(MarkAsNotReviewed),
+            dictionaryChildMenu.Add(Resources.MARK_AS_NOT_REVIEWED, new object[] { new Function_Bool_1P_GroupWordsIQ(MarkAsNotReviewed),
                                                                   new Function_Bool_1P_GroupWordsIQ(_documentReviewHandler.CanExecuteUnReviewForCurrentDocument) });
 
             // All commands go into menu group 0.
-            d.Add(0, l1);
+            dictionary.Add(0, dictionaryChildMenu);
 
-            return d;
+            return dictionary;
         }
 
         /// <summary>
@@ -415,16 +415,16 @@ namespace Symenex.Filters
 
             protected override Dictionary<int, Dictionary<string, object[]>> GetMenuCommands()
             {
-                Dictionary<int, Dictionary<String, Object[]>> d = new Dictionary<int, Dictionary<String, Object[]>>();
+                Dictionary<int, Dictionary<String, Object[]>> dictionary = new Dictionary<int, Dictionary<String, Object[]>>();
 
-                var l1 = new Dictionary<String, Object[]>();
+                var dictionaryChildMenu = new Dictionary<String, Object[]>();
 
-                l1.Add(Resources.RESTORE_FROM_CURRENT_DOCUMENT, new object[] { new Function_Bool_1P_GroupWordsIQ(RestoreFromCurrentDocument), 
+                dictionaryChildMenu.Add(Resources.RESTORE_FROM_CURRENT_DOCUMENT, new object[] { new Function_Bool_1P_GroupWordsIQ(RestoreFromCurrentDocument), 
                                                                               new Function_Bool_1P_GroupWordsIQ(CanExecuteRestoreFromCurrentDocument) });
 
-                d.Add(0, l1);
+                dictionary.Add(0, dictionaryChildMenu);
 
-                return d;
+                return dictionary;
             }
 
             /// <summary>

@@ -259,16 +259,16 @@ namespace Symenex.Filters.PreProcessors
                 return false;
             }
             var tableCell = listWordIQExtendCandidates.First().Sentence.Paragraph.TableCell;
-            foreach (var w in listWordIQExtendCandidates)
+            foreach (var word in listWordIQExtendCandidates)
             {
-                var t = w.Sentence.Paragraph.TableCell;
-                if (tableCell != null && t == null || tableCell == null && t != null)
+                var wordTableCell = word.Sentence.Paragraph.TableCell;
+                if (tableCell != null && wordTableCell == null || tableCell == null && wordTableCell != null)
                 {
                     return false;
                 }
-                if (tableCell != null && t != null)
+                if (tableCell != null && wordTableCell != null)
                 {
-                    if (tableCell.Column != t.Column || tableCell.Row != t.Row || tableCell.TableId != t.TableId)
+                    if (tableCell.Column != wordTableCell.Column || tableCell.Row != wordTableCell.Row || tableCell.TableId != wordTableCell.TableId)
                     {
                         return false;
                     }
