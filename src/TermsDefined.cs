@@ -161,8 +161,7 @@ namespace Symenex.Filters
                         {
                             if (!dictionaryCatalogInstancesGroups.ContainsKey(kvp.Key))
                             {
-                                KeyValuePair<GroupWordsIQ, Dictionary<GroupWordsIQ, GroupWordsIQ>> kvp1 = kvp;
-                                if (kvp1.Key.Type != eGroupWordsIQType.NonCapitalizedInstance)
+                                if (kvp.Key.Type != eGroupWordsIQType.NonCapitalizedInstance)
                                 {
                                     dictionaryCatalogInstancesGroups.Add(kvp.Key, kvp.Value);
                                     if (!hashGroupsExclusions.ContainsKey(kvp.Key.Text))
@@ -187,8 +186,7 @@ namespace Symenex.Filters
                             {
                                 if (!dictionaryCatalogInstancesGroups.ContainsKey(kvp.Key))
                                 {
-                                    KeyValuePair<GroupWordsIQ, Dictionary<GroupWordsIQ, GroupWordsIQ>> kvp1 = kvp;
-                                    if (kvp1.Key.Type != eGroupWordsIQType.NonCapitalizedInstance)
+                                    if (kvp.Key.Type != eGroupWordsIQType.NonCapitalizedInstance)
                                     {
                                         dictionaryCatalogInstancesGroups.Add(kvp.Key, kvp.Value);
                                     }
