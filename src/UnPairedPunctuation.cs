@@ -187,14 +187,14 @@ namespace Symenex.Filters
                 var pairedPunctuationEnumerator = pairedPunctuation.GetEnumerator();
                 while (pairedPunctuationEnumerator.MoveNext())
                 {
-                    string ptts1 = pairedPunctuationEnumerator.Current.Key;
-                    string ptts2 = pairedPunctuationEnumerator.Current.Value;
+                    string punctuationOpening = pairedPunctuationEnumerator.Current.Key;
+                    string punctuationClosing = pairedPunctuationEnumerator.Current.Value;
 
                     // Keys and values of the pair dictionary may be equal, for example a quote
                     // paired with itself. Such pairs are matched by alternation, not by direction.
-                    bool isPunctuationSymmetric = string.CompareOrdinal(ptts1, ptts2) == 0;
+                    bool isPunctuationSymmetric = string.CompareOrdinal(punctuationOpening, punctuationClosing) == 0;
 
-                    var punctuations1 = DocumentIQ.ApplyFilters(paragraphIQ, ptts1, eCompareType.Equal);
+                    var punctuations1 = DocumentIQ.ApplyFilters(paragraphIQ, punctuationOpening, eCompareType.Equal);
                     // Marks that are part of a numbering pattern, such as "1)", or that directly
                     // follow one, are dropped before pairing, so list markers are never reported
                     // as unpaired.
@@ -207,7 +207,7 @@ namespace Symenex.Filters
                     // indexes valid while removing.
                     for (int i = escapingPunctuations1.Count - 1; i >= 0; i--)
                     {
-                        if (string.CompareOrdinal(escapingPunctuations1[i].TextAll, ptts1) != 0)
+                        if (string.CompareOrdinal(escapingPunctuations1[i].TextAll, punctuationOpening) != 0)
                         {
                             escapingPunctuations1.RemoveAt(i);
                         }
@@ -215,14 +215,14 @@ namespace Symenex.Filters
 
                     if (!isPunctuationSymmetric)
                     {
-                        var punctuations2 = DocumentIQ.ApplyFilters(paragraphIQ, ptts2, eCompareType.Equal);
+                        var punctuations2 = DocumentIQ.ApplyFilters(paragraphIQ, punctuationClosing, eCompareType.Equal);
                         RemoveWordsWithNumberingPattern(punctuations2);
                         RemoveWordsThatFollowANumberingPattern(punctuations2);
                         var escapingPunctuations2 = DocumentIQ.GetGroupWords(punctuations2, true, dispatcher);
 
                         for (int i = escapingPunctuations2.Count - 1; i >= 0; i--)
                         {
-                            if (string.CompareOrdinal(escapingPunctuations2[i].TextAll, ptts2) != 0)
+                            if (string.CompareOrdinal(escapingPunctuations2[i].TextAll, punctuationClosing) != 0)
                             {
                                 escapingPunctuations2.RemoveAt(i);
                             }
@@ -280,7 +280,7 @@ namespace Symenex.Filters
                             {
                                 // With an empty stack, a closing mark has nothing to match and is
                                 // reported at once. Only an opening mark is pushed.
-                                if (string.CompareOrdinal(punctuation.TextAll, ptts2) == 0)
+                                if (string.CompareOrdinal(punctuation.TextAll, punctuationClosing) == 0)
                                 {
                                     wrongUnpairedPunctuations.Add(punctuation);
                                 }
