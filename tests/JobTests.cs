@@ -99,6 +99,14 @@ namespace Symenex.Tests
         }
 
         [Fact]
+        public void InconsistentPhrases_OneSharedCore()
+        {
+            const string vendor = "Purchaser must promptly remit Completion Payment to Vendor", seller = "Purchaser must promptly remit Completion Payment to Seller";
+            var check = new Check(Docx("First, " + vendor + ".", "Second, " + vendor + ".", "Third, " + seller + ".", "Fourth, " + seller + "."), "InconsistentPhrases");
+            Assert.Equal(new[] { vendor, vendor + "/" + vendor, vendor + "/" + seller }, check.Tree.Where(line => line.Count(c => c == '/') < 2));
+        }
+
+        [Fact]
         public void NumberingDetected()
         {
             var check = new Check(Docx("#0: Sale", "#1: The Seller sells.", "#0: Payment"), "NumberingDetected");

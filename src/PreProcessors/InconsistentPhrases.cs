@@ -1454,7 +1454,7 @@ namespace Symenex.Filters.PreProcessors
                 {
                     GroupWordsIQ groupWordIQCore = null;
                     // No hits means the two groups share no normalized word, so there is no core.
-                    // With one hit, it must weigh at most the minimum word weight and still cover
+                    // With one hit, it must weigh more than the minimum word weight and cover
                     // at least the matching sensitivity of both groups. For example, a hit of
                     // weight 30 against groups of 40 and 50 gives 75% and 60%, which passes when
                     // the sensitivity is 60.
@@ -1468,7 +1468,7 @@ namespace Symenex.Filters.PreProcessors
                             GroupWordsIQ groupWordIQAux = _listGroupIQHits[0];
                             float singleGroupWordIQAuxWeightContent = groupWordIQAux.WeightContent;
 
-                            if (singleGroupWordIQAuxWeightContent <= _intConsistentMinimumWordWeight)
+                            if (singleGroupWordIQAuxWeightContent > _intConsistentMinimumWordWeight)
                                 if (((singleGroupWordIQAuxWeightContent * 100) / singleGroupWordIQIdenticalWeight) >= _intInconsistentMatchingSensitivity)
                                 {
                                     float singleGroupWordIQMatchedWeight = _groupWordsIQMatched.WeightContent;
