@@ -91,7 +91,7 @@ namespace Symenex.Filters.IgnoredTerms
                 {
                     if (withAdditionalCheckByText)
                     {
-                        if (string.Compare(groupWordsIQ.TextAll.GetHashCode64().ToString(), ignoredItem.Term.Text, StringComparison.Ordinal) == 0)
+                        if (string.Compare(Common.RemoveInvalidXmlChars(groupWordsIQ.TextAll).Trim().GetHashCode64().ToString(), ignoredItem.Term.Text, StringComparison.Ordinal) == 0)
                         {
                             IgnoredItems.RemoveAt(i);
                             IgnoredItemListAdapter.DeleteIgnoredItem(i);
